@@ -1,0 +1,10 @@
+using System;
+using Connectors.Contracts.Settings;
+
+namespace Connectors.Contracts.Connector
+{
+    public interface ITypedConnectorFactory
+    {
+        IConnector Create(Guid userSessionId, IConnectionSettings settings, ICredentials credentials);
+    }
+}

@@ -1,0 +1,8 @@
+namespace Connectors.Contracts
+{
+    public enum RemoteSessionTypes
+    {
+        DesktopSession = 1,
+        CitrixPublishedApp
+    }
+}

@@ -1,0 +1,7 @@
+namespace Connectors.Helpers
+{
+    public interface ICryptProtect
+    {
+        string EncryptPassword(string password);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Connectors.NetScaler.Helpers.Values
+{
+    public class TextResponse : EmptyResponse
+    {
+        public string TextResult { get; set; }
+    }
+}

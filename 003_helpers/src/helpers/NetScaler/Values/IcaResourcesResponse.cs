@@ -1,0 +1,7 @@
+namespace Connectors.NetScaler.Helpers.Values
+{
+    public class IcaResourcesResponse
+    {
+        public IcaResource[] Resources { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Connectors.StoreFront.Helpers
+{
+    public enum ProcessesEnum
+    {
+        Wfica32,
+        Receiver
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+using Connectors.Contracts.Connector;
+using Launcher.Services.Session;
+
+namespace Launcher.Handlers
+{
+    public interface IConnectorFactory
+    {
+        IConnector Create(Guid userSessionId, ISessionSettings sessionSettings);
+    }
+}
