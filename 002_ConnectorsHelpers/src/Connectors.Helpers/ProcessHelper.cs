@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using Connectors.Contracts.Settings;
 using Connectors.Helpers.CommandLine;
 using Launcher.Resources;
-using Launcher.Resources.Extensions;
 using Microsoft.Extensions.Logging;
 
 namespace Connectors.Helpers

@@ -3,7 +3,6 @@ using System.IO;
 using System.Reflection;
 using System.Threading.Tasks;
 using Launcher.Resources;
-using Launcher.Resources.Extensions;
 
 namespace Connectors.Helpers
 {

@@ -12,7 +12,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Threading.Tasks;
-using Launcher.Resources.TextResources;
+using static Launcher.Resources.TextResources;
 using LogLevel = Microsoft.Extensions.Logging.LogLevel;
 using NetScalerTexts = Launcher.Resources.TextResources.NetScalerConnector;
 

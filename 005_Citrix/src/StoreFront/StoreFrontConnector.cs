@@ -19,6 +19,7 @@ using StoreFrontApiInterfaces = Connectors.StoreFront.Helpers.StoreFrontApi.Inte
 using Connectors.StoreFront.Helpers.PlatformSpecific;
 using Launcher.OS.Interfaces;
 using Launcher.Resources;
+using ICredentials = Connectors.Contracts.Settings.ICredentials;
 
 namespace Connectors.StoreFront
 {

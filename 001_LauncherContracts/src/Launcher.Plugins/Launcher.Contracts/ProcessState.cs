@@ -6,7 +6,17 @@ namespace Connectors.Contracts
 
         Ready,
 
-        Failed
+        Failed,
+
+        Running = Ready,
+        Success = Ready,
+        NotStarted = Unknown,
+        Starting = Unknown,
+        Wait = Unknown,
+        NotRunning = Unknown,
+        Error = Failed,
+        Fail = Failed,
+        EndedUnexpected = Failed
     }
 
     public class ProcessState

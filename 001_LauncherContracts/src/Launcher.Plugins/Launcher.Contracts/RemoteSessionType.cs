@@ -3,6 +3,9 @@ namespace Connectors.Contracts
     public enum RemoteSessionTypes
     {
         DesktopSession = 1,
-        CitrixPublishedApp
+        CitrixPublishedApp,
+        Desktop = DesktopSession,
+        Application = CitrixPublishedApp,
+        PublishedApp = CitrixPublishedApp
     }
 }

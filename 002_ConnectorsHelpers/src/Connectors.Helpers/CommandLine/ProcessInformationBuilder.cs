@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Launcher.Resources;
-using Launcher.Resources.Extensions;
 
 namespace Connectors.Helpers.CommandLine
 {

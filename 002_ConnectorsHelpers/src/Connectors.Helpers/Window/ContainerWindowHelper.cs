@@ -1,7 +1,6 @@
 using System;
 using Launcher.OS.Interfaces;
 using Launcher.Resources;
-using Launcher.Resources.Extensions;
 using Microsoft.Extensions.Logging;
 
 namespace Connectors.Helpers.Window

@@ -3,7 +3,6 @@ using System.IO;
 using System.Threading;
 using Launcher.OS.Interfaces;
 using Launcher.Resources;
-using Launcher.Resources.Extensions;
 using Microsoft.Extensions.Logging;
 
 namespace Connectors.Helpers.Window

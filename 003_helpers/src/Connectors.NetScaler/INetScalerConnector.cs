@@ -1,0 +1,8 @@
+using Connectors.Contracts.Connector;
+
+namespace Connectors.NetScaler
+{
+    public interface INetScalerConnector : IConnector
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Connectors.NetScaler.Helpers.Values
+{
+    public class EmptyResponse
+    {
+        public bool Success { get; set; }
+    }
+}

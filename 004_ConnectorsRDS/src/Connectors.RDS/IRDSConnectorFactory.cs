@@ -1,0 +1,8 @@
+using Connectors.Contracts.Connector;
+
+namespace Connectors.RDS
+{
+    public interface IRDSConnectorFactory : ITypedConnectorFactory
+    {
+    }
+}

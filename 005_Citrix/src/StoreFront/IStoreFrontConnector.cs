@@ -1,0 +1,8 @@
+using Connectors.Contracts.Connector;
+
+namespace Connectors.StoreFront
+{
+    public interface IStoreFrontConnector : IConnector
+    {
+    }
+}

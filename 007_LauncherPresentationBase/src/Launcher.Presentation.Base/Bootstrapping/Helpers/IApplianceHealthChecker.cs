@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace Launcher.Presentation.Base.Bootstrapping.Helpers
+{
+    public interface IApplianceHealthChecker
+    {
+        Task<bool> CheckApplianceHealth();
+    }
+}

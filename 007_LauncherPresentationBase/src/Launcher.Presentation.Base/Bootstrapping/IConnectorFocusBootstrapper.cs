@@ -1,0 +1,7 @@
+namespace Launcher.Presentation.Base.Bootstrapping
+{
+    public interface IConnectorFocusBootstrapper
+    {
+        void Bootstrap();
+    }
+}

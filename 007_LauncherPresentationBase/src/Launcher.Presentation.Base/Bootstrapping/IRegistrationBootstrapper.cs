@@ -1,0 +1,8 @@
+using MideZa.Core.Bootstrapping;
+
+namespace Launcher.Presentation.Base.Bootstrapping
+{
+    public interface IRegistrationBootstrapper : IAsyncBootstrapper
+    {
+    }
+}

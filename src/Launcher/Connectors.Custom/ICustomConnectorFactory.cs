@@ -1,0 +1,8 @@
+using Connectors.Contracts.Connector;
+
+namespace Connectors.Custom
+{
+    public interface ICustomConnectorFactory : ITypedConnectorFactory
+    {
+    }
+}

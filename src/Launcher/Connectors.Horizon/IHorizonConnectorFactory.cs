@@ -1,0 +1,8 @@
+using Connectors.Contracts.Connector;
+
+namespace Connectors.Horizon
+{
+    public interface IHorizonConnectorFactory : ITypedConnectorFactory
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace Launcher.HubConnections
+{
+    public interface IConnectionService
+    {
+        Task StartConnection();
+    }
+}

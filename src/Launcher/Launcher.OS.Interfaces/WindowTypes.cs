@@ -1,0 +1,10 @@
+namespace Launcher.OS.Interfaces
+{
+    public enum WindowTypes
+    {
+        Win32Window,
+        ApplicationWindow,
+        WindowsNative,
+        Process
+    }
+}

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace Launcher.Services
+{
+    public interface IServerVersionService
+    {
+        Task UpdateServerUrlAndVersion();
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Launcher.Settings
+{
+    public class LauncherConfigurationSettings
+    {
+        public string LauncherVersion { get; set; }
+        public string LauncherName { get; set; }
+        public Uri ServerUrl { get; set; }
+    }
+}

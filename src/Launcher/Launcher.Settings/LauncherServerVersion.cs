@@ -1,0 +1,7 @@
+namespace Launcher.Settings
+{
+    public class LauncherServerVersion
+    {
+        public string Value { get; set; }
+    }
+}
