@@ -33,6 +33,24 @@ namespace Launcher.Resources
             public static string WaitForReconnectComplete() => "Waiting for the hub connection to reconnect";
 
             public static string WaitSeconds(object value) => $"Waiting {value} seconds";
+
+            public static string BootstrapStep(object value) => $"Bootstrap step: {value}";
+
+            public static string HubClosed(object value) => $"The launchers hub connection closed: {value}";
+
+            public static string HubConnected(object value) => $"Connected to the launchers hub at '{value}'";
+
+            public static string HubReconnecting(object value) => $"Reconnecting to the launchers hub: {value}";
+
+            public static string LauncherRegistered(object value, object other) => $"Launcher '{value}' version {other} registered";
+
+            public static string QueuedWorkFailed(object value) => $"Queued user session work failed: {value}";
+
+            public static string ServerVersion(object value, object other) => $"Appliance version {value} at '{other}'";
+
+            public static string UserSessionAdded(object value, object other, object third) => $"User session {value} of '{other}' in environment '{third}' added";
+
+            public static string UserSessionState(object value, object other) => $"User session {value}: {other}";
         }
     }
 }

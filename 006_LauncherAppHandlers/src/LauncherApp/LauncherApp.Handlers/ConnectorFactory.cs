@@ -52,7 +52,7 @@ namespace Launcher.Handlers
 
         public IConnector Create(Guid userSessionId, ISessionSettings sessionSettings)
         {
-            return this.GetConnectorFactory(sessionSettings.ConnectorType).Create(userSessionId,
+            return this.GetConnectorFactory(sessionSettings.ConnectorType)?.Create(userSessionId,
                 sessionSettings.ConnectionSettings, sessionSettings.Credentials);
         }
 

@@ -20,7 +20,20 @@ namespace Launcher.Handlers.Helpers
         private readonly ILogger _logger;
         
         #endregion
-        
+
+        public UserSessionEventsHelper(IUserSessionsClient userSessionsClient, IActivityViewModel activityViewModel, ILogger<UserSessionEventsHelper> logger)
+        {
+            this._validStatesForEvents = new Dictionary<UserSessionEvents, LoginStates[]>
+            {
+                { UserSessionEvents.SessionReceived, new[] { LoginStates.Pending } },
+                { UserSessionEvents.ConnectionFailed, new[] { LoginStates.Pending, LoginStates.Connecting } },
+                { UserSessionEvents.ConnectionEnded, new[] { LoginStates.Pending, LoginStates.Connecting } }
+            };
+            this._userSessionsClient = userSessionsClient ?? throw new ArgumentNullException(nameof(userSessionsClient));
+            this._activityViewModel = activityViewModel ?? throw new ArgumentNullException(nameof(activityViewModel));
+            this._logger = logger ?? throw new ArgumentNullException(nameof(logger));
+        }
+
         public async Task CreateUserSessionEvent(Guid userSessionId, UserSessionEvents @event,
             string extraInformation)
         {
