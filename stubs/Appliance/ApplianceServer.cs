@@ -1,7 +1,8 @@
 // Stand-in for the load-testing appliance (a server that commands other machines, not rebuilt), a Citrix StoreFront
 // store and a Citrix NetScaler gateway, on loopback: just what the launcher calls, per ../shared/APPLIANCE.md.
-// Its port, launcher secret, account and resources come from appsettings.json and the command line.
+// Its port, launcher secret, account and resources come from appliance.json and the command line.
 using System;
+using System.IO;
 using System.Linq;
 using System.Text.Json.Serialization;
 using Microsoft.AspNetCore.Builder;
@@ -23,6 +24,7 @@ namespace Stubs.Appliance
                 Args = args,
                 ContentRootPath = AppContext.BaseDirectory
             });
+            builder.Configuration.AddJsonFile(Path.Combine(AppContext.BaseDirectory, "appliance.json")).AddCommandLine(args);
             builder.WebHost.UseUrls($"http://127.0.0.1:{builder.Configuration.GetValue("Port", 5100)}");
             builder.Services.ConfigureHttpJsonOptions(options => options.SerializerOptions.Converters.Add(new JsonStringEnumConverter()));
             builder.Services.AddSignalR();

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Json;
@@ -24,6 +25,24 @@ namespace Launcher.Tests.Support
         {
             var response = await Client.PostAsJsonAsync(new Uri(Url, "control/user-sessions"), settings, ServiceClient.JsonOptions);
             return (await response.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("id").GetGuid();
+        }
+
+        /// <summary>Requests a session once the launcher named <paramref name="launcherName"/> has registered and connected to the hub.</summary>
+        public static async Task<Guid> RequestSessionWhenRegistered(string launcherName, object settings)
+        {
+            for (var i = 0; i < 100; i++)
+            {
+                var launchers = await Get("control/launchers");
+                if (launchers.EnumerateArray().Any(l => l.GetProperty("name").GetString() == launcherName))
+                {
+                    await Task.Delay(1000);
+                    return await RequestSession(settings);
+                }
+
+                await Task.Delay(200);
+            }
+
+            throw new TimeoutException($"Launcher {launcherName} did not register");
         }
 
         public static async Task<JsonElement> Get(string path) =>

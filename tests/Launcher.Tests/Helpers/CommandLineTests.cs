@@ -1,0 +1,54 @@
+using System.Collections.Generic;
+using Connectors.Contracts.Settings;
+using Connectors.Helpers;
+using Connectors.Helpers.CommandLine;
+using Connectors.Helpers.Extensions;
+using Launcher.Tests.Support;
+using Microsoft.Extensions.Logging.Abstractions;
+using Xunit;
+
+namespace Launcher.Tests.Helpers
+{
+    public class CommandLineTests
+    {
+        private readonly ProcessHelper _processHelper = new ProcessHelper(new CommandLineBuilder(), new CommandLinePropertiesExtractor(),
+            new ProcessInformationBuilder(), NullLogger<ProcessHelper>.Instance);
+
+        [Fact]
+        public void BuildsTheProcessFromTheTemplateWithCredentialsFieldsAndParameters()
+        {
+            var credentials = new Credentials("user1", "pa$word", "lab", "user1@lab", new List<AccountCustomField> { new AccountCustomField { Name = "pin", Value = "42" } });
+            var parameters = new Dictionary<string, string> { ["commandLine"] = "\"/opt/my client/run\" -u {USERNAME}@{domain} -p {password} {pin} {host}", ["host"] = "srv" };
+
+            var startInfo = _processHelper.BuildProcessStartInfo(parameters, credentials);
+
+            Assert.Equal("/opt/my client/run", startInfo.FileName);
+            Assert.Equal("-u user1@lab -p pa$word 42 srv", startInfo.Arguments);
+        }
+
+        [Fact]
+        public void SplitsAnUnquotedFileNameFromItsArguments()
+        {
+            Assert.Equal(("/bin/sh", "-c \"exit 0\""), new ProcessInformationBuilder().BuildProcessInformation("  /bin/sh -c \"exit 0\""));
+        }
+
+        [Theory]
+        [InlineData("fullscreen", true, null, null)]
+        [InlineData("1280 x 720", false, "1280", "720")]
+        public void ReadsTheDisplayConfiguration(string value, bool fullScreen, string width, string height)
+        {
+            var display = new DisplayConfiguration(value);
+            Assert.Equal((fullScreen, width, height), (display.IsFullScreen, display.DisplayHRes, display.DisplayVRes));
+        }
+
+        [Theory]
+        [InlineData("a=1\r\nTitle=x\r\nb=2", "a=1\r\nTitle=id\r\nb=2")]
+        [InlineData("a=1\ntitle=x\nb=2", "a=1\nTitle=id\nb=2")]
+        [InlineData("a=1\nTitle=x", "a=1\nTitle=x")]
+        [InlineData("a=1\n", "a=1\n")]
+        public void ReplacesAWholeLineThatEndsWithANewLine(string content, string expected)
+        {
+            Assert.Equal(expected, content.ReplaceLine("Title=", "Title=id"));
+        }
+    }
+}
