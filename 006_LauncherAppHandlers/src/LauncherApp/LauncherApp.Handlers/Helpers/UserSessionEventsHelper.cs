@@ -20,7 +20,7 @@ namespace Launcher.Handlers.Helpers
         private readonly ILogger _logger;
         
         #endregion
-
+        
         public UserSessionEventsHelper(IUserSessionsClient userSessionsClient, IActivityViewModel activityViewModel, ILogger<UserSessionEventsHelper> logger)
         {
             this._validStatesForEvents = new Dictionary<UserSessionEvents, LoginStates[]>
