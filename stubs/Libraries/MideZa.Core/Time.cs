@@ -1,15 +1,11 @@
-// Stand-in for MideZa.Core.Time (an outside library of the launcher), written from its callers.
-using System;
-
+// Stand-in for MideZa.Core.Time (an outside library of the launcher), written from its callers: the launcher only registers it.
 namespace MideZa.Core.Time
 {
     public interface ITimeService
     {
-        DateTime Now { get; }
     }
 
     public class UtcTimeService : ITimeService
     {
-        public DateTime Now => DateTime.UtcNow;
     }
 }

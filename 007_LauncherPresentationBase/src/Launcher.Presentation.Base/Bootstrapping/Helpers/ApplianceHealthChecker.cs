@@ -23,7 +23,7 @@ namespace Launcher.Presentation.Base.Bootstrapping.Helpers
             {
                 return (await _serviceClient.SendAsync(HttpMethod.Get, "health")).IsSuccessStatusCode;
             }
-            catch (HttpRequestException ex)
+            catch (Exception ex) when (ex is HttpRequestException || ex is TaskCanceledException)
             {
                 _logger.LogWarning(ex.Message);
                 return false;
