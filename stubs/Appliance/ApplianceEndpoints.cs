@@ -1,4 +1,4 @@
-// Stand-in for the load-testing appliance's launcher API and launchers hub (../shared/APPLIANCE.md).
+// Stand-in for the load-testing appliance's launcher API and launchers hub, with control calls (the README lists them).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 // Stand-in for the load-testing appliance (a server that commands other machines, not rebuilt), a Citrix StoreFront
-// store and a Citrix NetScaler gateway, on loopback: just what the launcher calls, per ../shared/APPLIANCE.md.
+// store and a Citrix NetScaler gateway, on loopback: just what the launcher calls (the README lists it).
 // Its port, launcher secret, account and resources come from appliance.json and the command line.
 using System;
 using System.IO;

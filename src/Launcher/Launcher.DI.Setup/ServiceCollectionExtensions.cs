@@ -30,6 +30,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using MideZa.HttpClients;
 using MideZa.HttpClients.Authentication;
+using Serilog.Extensions.Logging;
 
 namespace Launcher.DI.Setup
 {
@@ -102,8 +103,8 @@ namespace Launcher.DI.Setup
         {
             var level = configuration.GetValue("Logging:MicroserviceClients", LogLevel.Warning);
             return services.AddLogging(logging => logging
-                .AddFilter(typeof(ServiceClient).Namespace, level)
-                .AddFilter(typeof(IUserSessionsClient).Namespace, level));
+                .AddFilter<SerilogLoggerProvider>(typeof(ServiceClient).Namespace, level)
+                .AddFilter<SerilogLoggerProvider>(typeof(IUserSessionsClient).Namespace, level));
         }
     }
 }

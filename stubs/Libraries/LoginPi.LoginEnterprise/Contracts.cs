@@ -1,5 +1,5 @@
 // Stand-in for LoginPi.LoginEnterprise.Contracts (the appliance's contracts, an outside library of the launcher),
-// written from its callers and ../shared/APPLIANCE.md; the appliance stand-in (stubs/Appliance) shares them.
+// written from its callers and the appliance API that the README lists; the appliance stand-in (stubs/Appliance) shares them.
 using System;
 
 namespace LoginPi.LoginEnterprise.Contracts.Runtime

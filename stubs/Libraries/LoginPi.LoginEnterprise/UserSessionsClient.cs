@@ -1,5 +1,5 @@
 // Stand-in for LoginPi.LoginEnterprise.Client (the appliance's client, an outside library of the launcher),
-// written from its callers and ../shared/APPLIANCE.md.
+// written from its callers and the appliance API that the README lists.
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;

@@ -8,7 +8,6 @@ namespace Launcher.Services.ActivityViewModel
         public string Environment { get; }
         public string Account { get; }
         public DateTime StartTime { get; }
-        public string State { get; set; }
 
         public ActiveUserSession(Guid userSessionId, string environment, string account, DateTime startTime)
         {
