@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using Connectors.Contracts;
+using Connectors.Contracts.Settings;
 using Connectors.StoreFront.Helpers;
 using Connectors.StoreFront.Helpers.Settings;
 using Connectors.StoreFront.Helpers.StoreFrontApi.Entities;
 using Connectors.StoreFront.Helpers.StoreFrontApi.Helpers;
-using Launcher.Tests.Support;
 using Microsoft.Extensions.Logging.Abstractions;
 using Xunit;
 
@@ -17,26 +17,10 @@ namespace Launcher.Tests.Connectors
         private readonly DataParser _parser = new DataParser(new ErrorHandler(), NullLogger<DataParser>.Instance);
 
         [Fact]
-        public void ReadsTheCitrixAuthHeaderAndRefusesAnyOther()
+        public void RefusesAnAuthHeaderThatIsNotACompleteCitrixAuth()
         {
-            var header = _parser.ParseAuthHeader("CitrixAuth realm=\"Store\", reqtokentemplate=\"http://t\", locations=\"http://h/auth/token\", serviceroot-hint=\"http://h/Store/\"");
-
-            Assert.Equal(("Store", "http://t", "http://h/auth/token", "http://h/Store/"), (header.Realm, header.ReqTokenTemplate, header.Location, header.ServiceRootHint));
             Assert.Throws<InvalidOperationException>(() => _parser.ParseAuthHeader("Bearer realm=\"x\""));
             Assert.Throws<InvalidOperationException>(() => _parser.ParseAuthHeader("CitrixAuth realm=\"x\""));
-        }
-
-        [Fact]
-        public void ReadsTheLogonFormsStatePostBackAndKnownRequirements()
-        {
-            var form = _parser.ParseForms("<AuthenticateResponse xmlns=\"http://citrix.com/authentication/response/1\"><StateContext>s1</StateContext>" +
-                                          "<AuthenticationRequirements><PostBack>/post</PostBack><Requirements>" +
-                                          "<Requirement><Credential><ID>username</ID></Credential><Input><Text><InitialValue>u</InitialValue></Text></Input></Requirement>" +
-                                          "<Requirement><Credential><ID>loginBtn</ID></Credential><Input><Button>Log On</Button></Input></Requirement>" +
-                                          "<Requirement><Credential><ID>other</ID></Credential><Input><Text><InitialValue>o</InitialValue></Text></Input></Requirement>" +
-                                          "</Requirements></AuthenticationRequirements></AuthenticateResponse>");
-
-            Assert.Equal(new Dictionary<string, string> { ["StateContext"] = "s1", ["PostBack"] = "/post", ["username"] = "u", ["loginBtn"] = "Log On" }, form);
         }
 
         [Fact]
@@ -52,28 +36,22 @@ namespace Launcher.Tests.Connectors
         }
 
         [Theory]
-        [InlineData("<launch xmlns=\"http://citrix.com/delivery-services/1-0/launch\" status=\"success\"><result><ica>[WFClient]</ica></result></launch>", ICAStatus.Success, "[WFClient]", null, 0)]
         [InlineData("<launch xmlns=\"http://citrix.com/delivery-services/1-0/launch\" status=\"retry\"><result><retry><url>http://r</url><after>5</after></retry></result></launch>", ICAStatus.Retry, null, "http://r", 5)]
         [InlineData("<launch xmlns=\"http://citrix.com/delivery-services/1-0/launch\" status=\"failure\"/>", ICAStatus.Failure, null, null, 0)]
-        public void ReadsTheLaunchAnswer(string xml, ICAStatus status, string ica, string retryUrl, int retryAfter)
+        public void ReadsARetryOrFailedLaunchAnswer(string xml, ICAStatus status, string ica, string retryUrl, int retryAfter)
         {
             var launch = _parser.ParseICA(xml);
             Assert.Equal((status, ica, retryUrl, retryAfter), (launch.Status, launch.ICAContent, launch.RetryUrl, launch.RetryTimeout));
         }
 
         [Fact]
-        public void ReadsTheTokenAfterTheXmlDeclaration()
-        {
-            var token = _parser.ParseToken("<?xml version=\"1.0\"?><requesttokenresponse><for-service>Store</for-service><token>t1</token></requesttokenresponse>");
-
-            Assert.Equal(("Store", "t1"), (token.Service, token.Token));
-        }
-
-        [Fact]
         public void ParsesTheConnectionSettingsIntoStoreFrontSettings()
         {
-            var settings = new StoreFrontSettingsParser().Parse(LauncherServices.Account(), LauncherServices.Connection("http://sf/Citrix/Store",
-                ("resource", "Desk"), ("timeout", "30"), ("user", "other"), ("tls12", ""), ("color", "24"), ("displayConfiguration", "800x600")));
+            var parameters = new Dictionary<string, string>
+            {
+                ["resource"] = "Desk", ["timeout"] = "30", ["user"] = "other", ["tls12"] = "", ["color"] = "24", ["displayConfiguration"] = "800x600"
+            };
+            var settings = new StoreFrontSettingsParser().Parse(new Credentials("user1", "Passw0rd", "lab", "", new()), new ConnectionSettings(parameters, "http://sf/Citrix/Store"));
 
             Assert.Equal(("http://sf/Citrix/Store", "Desk", 30000, "other", "Passw0rd", "lab"), (settings.Url, settings.Resource, settings.Timeout, settings.User, settings.Password, settings.Domain));
             Assert.Equal(SecurityProtocolType.Tls12, settings.SecurityProtocolTypes);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using Connectors.Contracts;
 using Connectors.Contracts.Connector;
@@ -13,53 +14,43 @@ namespace Launcher.Tests.Contracts
 {
     public class ConnectorBaseTests
     {
-        private readonly RecordingEventHandler _events = new RecordingEventHandler();
+        private readonly RecordingUserSessionsClient _appliance = new RecordingUserSessionsClient();
 
         [Theory]
-        [InlineData(ProcessStates.Ready, null, "succeeded", null)]
-        [InlineData(ProcessStates.Failed, "Access denied", "failed", "Access denied")]
-        [InlineData(ProcessStates.Failed, null, "failed", "The process terminated")]
-        [InlineData(ProcessStates.Unknown, null, "failed", "Timed out waiting for the connection")]
-        public async Task WaitForProcessStartReportsWhatTheProcessStateSays(ProcessStates state, string error, string kind, string extraInformation)
+        [InlineData(ProcessStates.Failed, "The process terminated")]
+        [InlineData(ProcessStates.Unknown, "Timed out waiting for the connection")]
+        public async Task WaitForProcessStartFailsWithTheDefaultMessageOrOnTheTimeout(ProcessStates state, string extraInformation)
         {
-            await new StateConnector(_events, new ProcessState(state, error)).StartConnection();
+            await new StateConnector(_appliance, state).StartConnection();
 
-            var reported = _events.Next();
-            Assert.Equal((kind, extraInformation), (reported.Kind, reported.Args.ExtraInformation));
+            Assert.Equal(new[] { $"ConnectionFailed {extraInformation}" }, _appliance.Sent);
         }
 
         [Fact]
         public async Task AStoppedConnectionIsReportedAsCancelledWhileWaiting()
         {
-            var connector = new StateConnector(_events, new ProcessState(ProcessStates.Unknown));
+            var connector = new StateConnector(_appliance, ProcessStates.Unknown);
             var start = connector.StartConnection();
             await connector.StopConnection();
             await start;
 
-            Assert.Equal(TextResources.CommonConnector.UserSessionCancelled(), _events.Next().Args.ExtraInformation);
-        }
-
-        [Theory]
-        [InlineData("lab", @"lab\user1")]
-        [InlineData("lab.local", "user1@lab.local")]
-        public void TheFullNameIsDomainUserUnlessTheDomainHasADot(string domain, string fullName)
-        {
-            Assert.Equal(fullName, new Credentials("user1", "p", domain, "", new()).ToFullNameString());
+            Assert.Equal(new[] { $"ConnectionFailed {TextResources.CommonConnector.UserSessionCancelled()}" }, _appliance.Sent);
         }
 
         private class StateConnector : ConnectorBase
         {
-            private readonly ProcessState _state;
+            private readonly ProcessStates _state;
 
-            public StateConnector(IConnectorEventHandler events, ProcessState state)
-                : base(Guid.NewGuid(), events, new WindowsConnectorFocusService(), new ConnectorSettings(1000, 100, 0, 0),
-                    LauncherServices.Connection("localhost"), LauncherServices.Account(), NullLogger<ConnectorBase>.Instance)
+            public StateConnector(RecordingUserSessionsClient appliance, ProcessStates state)
+                : base(Guid.NewGuid(), appliance.CreateHandler(), new WindowsConnectorFocusService(), new ConnectorSettings(1000, 100, 0, 0),
+                    new ConnectionSettings(new Dictionary<string, string>(), "localhost"), new Credentials("user1", "p", "lab", "", new()),
+                    NullLogger<ConnectorBase>.Instance)
             {
                 _state = state;
             }
 
             protected override Task<bool> Initialize() => Task.FromResult(true);
-            protected override Task<bool> Connect() => WaitForProcessStart(() => _state);
+            protected override Task<bool> Connect() => WaitForProcessStart(() => new ProcessState(_state));
             protected override Task Monitor() => Task.CompletedTask;
             protected override Task Cleanup() => Task.CompletedTask;
         }

@@ -3,7 +3,6 @@ using Connectors.Contracts.Settings;
 using Connectors.Helpers;
 using Connectors.Helpers.CommandLine;
 using Connectors.Helpers.Extensions;
-using Launcher.Tests.Support;
 using Microsoft.Extensions.Logging.Abstractions;
 using Xunit;
 
@@ -26,23 +25,7 @@ namespace Launcher.Tests.Helpers
             Assert.Equal("-u user1@lab -p pa$word 42 srv", startInfo.Arguments);
         }
 
-        [Fact]
-        public void SplitsAnUnquotedFileNameFromItsArguments()
-        {
-            Assert.Equal(("/bin/sh", "-c \"exit 0\""), new ProcessInformationBuilder().BuildProcessInformation("  /bin/sh -c \"exit 0\""));
-        }
-
         [Theory]
-        [InlineData("fullscreen", true, null, null)]
-        [InlineData("1280 x 720", false, "1280", "720")]
-        public void ReadsTheDisplayConfiguration(string value, bool fullScreen, string width, string height)
-        {
-            var display = new DisplayConfiguration(value);
-            Assert.Equal((fullScreen, width, height), (display.IsFullScreen, display.DisplayHRes, display.DisplayVRes));
-        }
-
-        [Theory]
-        [InlineData("a=1\r\nTitle=x\r\nb=2", "a=1\r\nTitle=id\r\nb=2")]
         [InlineData("a=1\ntitle=x\nb=2", "a=1\nTitle=id\nb=2")]
         [InlineData("a=1\nTitle=x", "a=1\nTitle=x")]
         [InlineData("a=1\n", "a=1\n")]

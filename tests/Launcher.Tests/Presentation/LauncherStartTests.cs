@@ -1,72 +1,47 @@
 using System;
-using System.Diagnostics;
 using System.Linq;
-using System.Text.Json;
 using System.Threading.Tasks;
-using Launcher.Console;
-using Launcher.Services.Shutdown;
 using Launcher.Tests.Support;
 using Xunit;
+using static Launcher.Tests.Support.LauncherFixture;
 
 namespace Launcher.Tests.Presentation
 {
+    /// <summary>The launcher as Program starts it: registered and on the hub (the fixture's first request went through), its aborts and requests.</summary>
+    [Collection(nameof(LauncherCollection))]
     public class LauncherStartTests
     {
-        private static readonly object Account = new { username = "user1", password = "Passw0rd", domain = "lab", email = "user1@lab" };
+        [Fact]
+        public async Task RegistersWithTheApplianceUnderItsNameAndVersion()
+        {
+            var launchers = await ApplianceHost.Get("control/launchers");
+
+            Assert.Contains(launchers.EnumerateArray(), l => l.GetProperty("name").GetString() == Name && l.GetProperty("version").GetString() == "1.0.0");
+        }
 
         [Fact]
-        public async Task StartsAgainstTheApplianceAndServesItsRequests()
+        public async Task AnAbortStopsTheRunningConnectionAndTakesItOffTheLoad()
         {
-            Environment.SetEnvironmentVariable("ServerUrl", ApplianceHost.Url.ToString().TrimEnd('/'));
-            Environment.SetEnvironmentVariable("Settings__LauncherSecret", ApplianceHost.Secret);
-            Environment.SetEnvironmentVariable("Settings__LauncherName", "start-test");
-            Exception error = null;
-            var run = new LinuxLauncherRunner().Run(ex => error = ex);
-
-            // Registered, hub connected: a requested session goes through to its events at the appliance.
-            var ended = await ApplianceHost.RequestSessionWhenRegistered("start-test",
-                new { connectorType = "custom", target = "localhost", parameters = new { commandLine = "/bin/sh -c \"exit 0\"" }, account = Account, environment = "test" });
-            var session = await Until(ended, s => s.GetProperty("loginState").GetString() == "Ended");
-            Assert.Equal(new[] { "SessionReceived", "ConnectionEnded" }, session.GetProperty("events").EnumerateArray().Select(e => e.GetProperty("event").GetString()));
-
-            // An abort stops the running connection and takes it off the launcher's load.
             var marker = $"60.{Environment.TickCount & 0xFFFF}";
-            var running = await ApplianceHost.RequestSession(new
-            {
-                connectorType = "custom", target = "localhost", parameters = new { commandLine = $"/bin/sleep {marker}" }, account = Account, environment = "test"
-            });
-            await Until(running, _ => IsRunning(marker));
-            await ApplianceHost.Client.PostAsync(new Uri(ApplianceHost.Url, $"control/user-sessions/{running}/abort"), null);
-            await Until(running, _ => !IsRunning(marker));
-            var launcher = (await ApplianceHost.Get("control/launchers")).EnumerateArray().Single(l => l.GetProperty("name").GetString() == "start-test");
-            Assert.Equal(1, launcher.GetProperty("userSessions").GetInt32());
+            var id = await Request("custom", "localhost", new { commandLine = $"/bin/sleep {marker}" });
+            await Connected(id);
+            var load = await Load();
 
-            ShutdownService.Instance.Shutdown(false);
-            await run;
-            Assert.Null(error);
+            await ApplianceHost.Client.PostAsync(new Uri(ApplianceHost.Url, $"control/user-sessions/{id}/abort"), null);
+            await Until(() => Task.FromResult(Run("pgrep", $"-f \"sleep {marker}\"") != 0));
+
+            Assert.Equal(load - 1, await Load());
         }
 
-        private static bool IsRunning(string marker)
+        [Fact]
+        public async Task AnUnknownConnectorTypeGetsNoSessionReceived()
         {
-            using var pgrep = Process.Start(new ProcessStartInfo("pgrep", $"-f \"sleep {marker}\"") { RedirectStandardOutput = true });
-            pgrep.WaitForExit();
-            return pgrep.ExitCode == 0;
-        }
+            var unknown = await Request("citrix-classic", "localhost", new { });
+            // The launcher takes its requests one at a time: once the next one is received, the unknown one is done.
+            await WhenIn(await Request("custom", "localhost", new { commandLine = "/bin/true" }), "Ended");
 
-        private static async Task<JsonElement> Until(Guid userSessionId, Func<JsonElement, bool> condition)
-        {
-            for (var i = 0; i < 100; i++)
-            {
-                var session = await ApplianceHost.Get($"control/user-sessions/{userSessionId}");
-                if (condition(session))
-                {
-                    return session;
-                }
-
-                await Task.Delay(200);
-            }
-
-            throw new TimeoutException($"User session {userSessionId} did not get there");
+            var session = await Session(unknown);
+            Assert.Equal(("Pending", 0), (session.GetProperty("loginState").GetString(), Events(session).Length));
         }
     }
 }

@@ -1,12 +1,10 @@
 using System;
-using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Json;
 using System.Net.Sockets;
 using System.Text.Json;
 using System.Threading.Tasks;
-using MideZa.HttpClients;
 using Stubs.Appliance;
 
 namespace Launcher.Tests.Support
@@ -23,26 +21,8 @@ namespace Launcher.Tests.Support
 
         public static async Task<Guid> RequestSession(object settings)
         {
-            var response = await Client.PostAsJsonAsync(new Uri(Url, "control/user-sessions"), settings, ServiceClient.JsonOptions);
+            var response = await Client.PostAsJsonAsync(new Uri(Url, "control/user-sessions"), settings);
             return (await response.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("id").GetGuid();
-        }
-
-        /// <summary>Requests a session once the launcher named <paramref name="launcherName"/> has registered and connected to the hub.</summary>
-        public static async Task<Guid> RequestSessionWhenRegistered(string launcherName, object settings)
-        {
-            for (var i = 0; i < 100; i++)
-            {
-                var launchers = await Get("control/launchers");
-                if (launchers.EnumerateArray().Any(l => l.GetProperty("name").GetString() == launcherName))
-                {
-                    await Task.Delay(1000);
-                    return await RequestSession(settings);
-                }
-
-                await Task.Delay(200);
-            }
-
-            throw new TimeoutException($"Launcher {launcherName} did not register");
         }
 
         public static async Task<JsonElement> Get(string path) =>
