@@ -54,7 +54,9 @@ namespace Connectors.RDS.Linux
 			{
 				FileName = rdpClientFile,
 				UseShellExecute = false,
-				Arguments = $"{RdpFileName} /gfx /t:{UserSessionId} {QuoteArgument("/p:" + Credentials.Password)}",
+				// The passwords are read from standard input, out of the process list.
+				Arguments = $"{RdpFileName} /gfx /t:{UserSessionId} /from-stdin:force",
+				RedirectStandardInput = true,
 				RedirectStandardOutput = true,
 				RedirectStandardError = true,
 			};
@@ -69,11 +71,18 @@ namespace Connectors.RDS.Linux
 				var user = !string.IsNullOrEmpty(Credentials.Domain)
 					? Credentials.Domain + @"\" + Credentials.Username
 					: Credentials.Username;
-				rdpStartInfo.Arguments += " " + QuoteArgument("/gu:" + user) + " " + QuoteArgument("/gp:" + Credentials.Password);
+				rdpStartInfo.Arguments += " " + QuoteArgument("/gu:" + user);
 			}
 
 			var process = new Process { StartInfo = rdpStartInfo };
 			process.Start();
+			process.StandardInput.WriteLine(Credentials.Password);
+			if (!string.IsNullOrWhiteSpace(gateway))
+			{
+				process.StandardInput.WriteLine(Credentials.Password);
+			}
+
+			process.StandardInput.Close();
 			return process;
 		}
 
