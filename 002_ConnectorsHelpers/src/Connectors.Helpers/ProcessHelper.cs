@@ -135,15 +135,13 @@ namespace Connectors.Helpers
 
         public async Task WaitForExit(int processId)
         {
-            Process process = null;
+            // A process that is not found has already exited.
+            var process = GetProcessById(processId);
 
-            while (process == null)
+            if (process != null)
             {
-                await Task.Delay(1000);
-                process = GetProcessById(processId);
+                await Task.Run(() => { process.WaitForExit(); });
             }
-
-            await Task.Run(() => { process.WaitForExit(); });
         }
 
         public void KillProcess(int processId)

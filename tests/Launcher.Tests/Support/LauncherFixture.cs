@@ -106,9 +106,6 @@ namespace Launcher.Tests.Support
         public static async Task CloseWindow(Guid userSessionId)
         {
             await Connected(userSessionId);
-            // ProcessHelper.WaitForExit first looks at the Citrix client a second after the connection succeeded,
-            // and never sees one that is gone by then.
-            await Task.Delay(1500);
             Run("xdotool", $"search --name {userSessionId} windowkill");
         }
 
