@@ -20,6 +20,7 @@ namespace Launcher.Tests.Handlers
         private readonly Queue<Func<Task>> _work = new Queue<Func<Task>>();
         private readonly UserSessionsHandler _handler;
         private readonly Guid _userSessionId = Guid.NewGuid();
+        private string _failingCall;
 
         public UserSessionsHandlerTests()
         {
@@ -48,6 +49,39 @@ namespace Launcher.Tests.Handlers
             Assert.Equal(new[] { "ended" }, _calls);
         }
 
+        [Fact]
+        public async Task AFailedLogoffOrEndLeavesTheSessionFreeForItsNextCall()
+        {
+            await _handler.OnConnectionRequest(_userSessionId);
+            await _work.Dequeue()();
+
+            _failingCall = "logoff";
+            await Assert.ThrowsAsync<InvalidOperationException>(() => Task.Run(() => _handler.OnSessionEnded(_userSessionId)).WaitAsync(TimeSpan.FromSeconds(5)));
+            _failingCall = "ended";
+            await Assert.ThrowsAsync<InvalidOperationException>(() => Task.Run(() => _handler.OnRequestEnded(_userSessionId)).WaitAsync(TimeSpan.FromSeconds(5)));
+            _failingCall = null;
+            await Task.Run(() => _handler.OnRequestEnded(_userSessionId)).WaitAsync(TimeSpan.FromSeconds(5));
+
+            Assert.Equal(new[] { "received", "start", "logoff", "ended", "ended", "stop" }, _calls);
+        }
+
+        [Fact]
+        public async Task TheMonitorKeepsAThirdCallerOutWhileTheSecondHoldsIt()
+        {
+            var monitor = new AsyncMonitor<Guid>();
+            monitor.Enter(_userSessionId);
+            var second = Task.Run(() => monitor.Enter(_userSessionId));
+            await Task.Delay(200);
+            monitor.Exit(_userSessionId);
+            await second.WaitAsync(TimeSpan.FromSeconds(5));
+
+            var third = Task.Run(() => monitor.Enter(_userSessionId));
+            await Task.Delay(200);
+            Assert.False(third.IsCompleted);
+            monitor.Exit(_userSessionId);
+            await third.WaitAsync(TimeSpan.FromSeconds(5));
+        }
+
         IConnector IConnectorFactory.Create(Guid userSessionId, ISessionSettings sessionSettings) => this;
 
         Task<ISessionSettings> ISessionService.GetSessionSettings(Guid userSessionId) =>
@@ -66,7 +100,7 @@ namespace Launcher.Tests.Handlers
         private Task Record(string call)
         {
             _calls.Add(call);
-            return Task.CompletedTask;
+            return call == _failingCall ? Task.FromException(new InvalidOperationException(call)) : Task.CompletedTask;
         }
     }
 }

@@ -103,15 +103,21 @@ namespace Launcher.Handlers
 
             this._logger.LogInformation(TextResources.Launcher.OnLoggingOff(userSessionId));
             this._asyncMonitor.Enter(userSessionId);
-            if (this._connectors.TryGetValue(userSessionId, out var connector))
+            try
             {
-                await connector.OnLoggingOff();
+                if (this._connectors.TryGetValue(userSessionId, out var connector))
+                {
+                    await connector.OnLoggingOff();
+                }
+                else
+                {
+                    this._logger.LogWarning(TextResources.Launcher.ConnectorNotFoundOnLoggingOff(userSessionId));
+                }
             }
-            else
+            finally
             {
-                this._logger.LogWarning(TextResources.Launcher.ConnectorNotFoundOnLoggingOff(userSessionId));
+                this._asyncMonitor.Exit(userSessionId);
             }
-            this._asyncMonitor.Exit(userSessionId);
         }
 
         public async Task OnRequestEnded(Guid userSessionId)
@@ -129,10 +135,16 @@ namespace Launcher.Handlers
             await this.WaitForValidLauncherHubConnection();
             this._logger.LogInformation(TextResources.Launcher.OnUserSessionEnded(userSessionId));
             this._asyncMonitor.Enter(userSessionId);
-            await this._userSessionHelper.OnUserSessionEnded(userSessionId);
-            this._activityViewModel.UserSessionEnded(userSessionId);
-            await this.RemoveConnector(userSessionId);
-            this._asyncMonitor.Exit(userSessionId);
+            try
+            {
+                await this._userSessionHelper.OnUserSessionEnded(userSessionId);
+                this._activityViewModel.UserSessionEnded(userSessionId);
+                await this.RemoveConnector(userSessionId);
+            }
+            finally
+            {
+                this._asyncMonitor.Exit(userSessionId);
+            }
         }
 
         #endregion

@@ -8,6 +8,9 @@ namespace Launcher.Handlers.Helpers
         #region Private Fields
         
         private readonly Dictionary<T, SemaphoreSlim> _semaphores = new Dictionary<T, SemaphoreSlim>();
+
+        // How many callers hold or wait for each semaphore: it is removed once the last one exits.
+        private readonly Dictionary<T, int> _callers = new Dictionary<T, int>();
          
         #endregion
 
@@ -23,6 +26,8 @@ namespace Launcher.Handlers.Helpers
                     semaphore = new SemaphoreSlim(1, 1);
                     this._semaphores[value] = semaphore;
                 }
+
+                this._callers[value] = this._callers.GetValueOrDefault(value) + 1;
             }
             semaphore.Wait(600000); //Wait 10 minutes.
         }
@@ -32,8 +37,11 @@ namespace Launcher.Handlers.Helpers
             SemaphoreSlim semaphore;
             lock (this)
             {
-                this._semaphores.TryGetValue(value, out semaphore);
-                this._semaphores.Remove(value);
+                if (this._semaphores.TryGetValue(value, out semaphore) && --this._callers[value] == 0)
+                {
+                    this._semaphores.Remove(value);
+                    this._callers.Remove(value);
+                }
             }
 
             semaphore?.Release();
