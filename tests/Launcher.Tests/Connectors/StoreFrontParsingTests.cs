@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
+using System.Threading.Tasks;
 using Connectors.Contracts;
 using Connectors.Contracts.Settings;
 using Connectors.StoreFront.Helpers;
@@ -42,6 +43,15 @@ namespace Launcher.Tests.Connectors
         {
             var launch = _parser.ParseICA(xml);
             Assert.Equal((status, ica, retryUrl, retryAfter), (launch.Status, launch.ICAContent, launch.RetryUrl, launch.RetryTimeout));
+        }
+
+        [Fact]
+        public async Task APostThatGetsNoResponseRaisesTheWebError()
+        {
+            var webHelper = new WebHelper(new ErrorHandler(), NullLogger<WebHelper>.Instance, new WebRequestHelper());
+
+            var error = await Assert.ThrowsAsync<WebException>(() => webHelper.SendRequestPost("http://127.0.0.1:1/token", new byte[1], 5000));
+            Assert.Contains("http://127.0.0.1:1/token", error.Message);
         }
 
         [Fact]

@@ -193,7 +193,8 @@ namespace Connectors.StoreFront.Helpers.StoreFrontApi.Helpers
             {
                 // web exception ... but we still can get valid response for 401 Unauthorized and other responses
                 _logger.LogWithConnectorName(webException.Message, LogLevel.Information);
-                return webException.Response as HttpWebResponse;
+                return webException.Response as HttpWebResponse
+                       ?? throw _errorHandler.ThrowWebError(TextResources.StoreFrontConnector.CantProcessResponse(url, webException.Message));
             }
             catch (Exception e)
             {
