@@ -6,17 +6,7 @@ namespace Connectors.Contracts
 
         Ready,
 
-        Failed,
-
-        Running = Ready,
-        Success = Ready,
-        NotStarted = Unknown,
-        Starting = Unknown,
-        Wait = Unknown,
-        NotRunning = Unknown,
-        Error = Failed,
-        Fail = Failed,
-        EndedUnexpected = Failed
+        Failed
     }
 
     public class ProcessState

@@ -144,7 +144,7 @@ namespace Connectors.RDS.Linux
 			// Process is not created, should not be possible
 			if (process == null)
 			{
-				return new ProcessState(ProcessStates.Starting);
+				return new ProcessState(ProcessStates.Unknown);
 			}
 
 			// Process can not connect or user closed the application, an error output is written
@@ -153,19 +153,19 @@ namespace Connectors.RDS.Linux
 				using var errorReader = process.StandardError;
 				using var outputReader = process.StandardOutput;
 				var errorMessage = LinuxErrorsHelper.GetErrorMessageFromOutput(errorReader.ReadToEnd(), outputReader.ReadToEnd());
-				return new ProcessState(ProcessStates.EndedUnexpected, errorMessage);
+				return new ProcessState(ProcessStates.Failed, errorMessage);
 			}
 
 			try
 			{
 				// Search for a window, but could not find one
 				return _linuxWindowHelper.SearchForWindow(UserSessionId)
-					? new ProcessState(ProcessStates.Running)
-					: new ProcessState(ProcessStates.Starting);
+					? new ProcessState(ProcessStates.Ready)
+					: new ProcessState(ProcessStates.Unknown);
 			}
 			catch (InvalidOperationException)
 			{
-				return new ProcessState(ProcessStates.EndedUnexpected, TextResources.RdsConnector.XdoToolNotAvailable());
+				return new ProcessState(ProcessStates.Failed, TextResources.RdsConnector.XdoToolNotAvailable());
 			}
 		}
 	}

@@ -149,25 +149,25 @@ namespace Connectors.RDS.Windows
         {
             if (process == null)
             {
-                return new ProcessState(ProcessStates.Wait);
+                return new ProcessState(ProcessStates.Unknown);
             }
 
             if (process.HasExited)
             {
-                return new ProcessState(ProcessStates.Fail);
+                return new ProcessState(ProcessStates.Failed);
             }
 
             //The RDP Window has been successfully opened.
             if (process.MainWindowTitle.Contains(host))
             {
-                return new ProcessState(ProcessStates.Success);
+                return new ProcessState(ProcessStates.Ready);
             }
 
             //Check if there is an error message displayed in a MessageBox.
             var errorMessage = Win32WindowHelper.ReadMessageBoxContent(process);
             if (!string.IsNullOrWhiteSpace(errorMessage))
             {
-                return new ProcessState(ProcessStates.Fail, errorMessage);
+                return new ProcessState(ProcessStates.Failed, errorMessage);
             }
 
             //Check if it is showing a "Windows Security" prompt for wrong credentials.
@@ -176,11 +176,11 @@ namespace Connectors.RDS.Windows
                                      windows.Any(w => process.MainWindowHandle == Win32.GetParent(w));
             if (isWrongCredentials)
             {
-                return new ProcessState(ProcessStates.Fail, TextResources.RdsConnector.WrongCredentials());
+                return new ProcessState(ProcessStates.Failed, TextResources.RdsConnector.WrongCredentials());
             }
 
             //The RDP process is being launched.
-            return new ProcessState(ProcessStates.Wait);
+            return new ProcessState(ProcessStates.Unknown);
         }
 
         private static ConnectionWindow GetConnectionWindow(Process process, System.Guid userSessionId)

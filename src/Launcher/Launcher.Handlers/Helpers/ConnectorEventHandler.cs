@@ -77,7 +77,7 @@ namespace Launcher.Handlers.Helpers
                 case RemoteSessionTypes.DesktopSession:
                     type = RemoteConnectionTypes.CitrixDesktopSession;
                     break;
-                case RemoteSessionTypes.PublishedApp:
+                case RemoteSessionTypes.CitrixPublishedApp:
                     type = RemoteConnectionTypes.CitrixPublishedApp;
                     break;
                 default:

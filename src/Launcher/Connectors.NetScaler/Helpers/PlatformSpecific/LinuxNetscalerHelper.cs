@@ -83,14 +83,14 @@ namespace Connectors.NetScaler.Helpers.PlatformSpecific
 
         public ProcessState GetProcessState(Process process, Guid userSessionId)
         {
-            if (process == null) return new ProcessState(ProcessStates.NotStarted);
+            if (process == null) return new ProcessState(ProcessStates.Unknown);
             try
             {
-                return _linuxWindowHelper.SearchForWindow(userSessionId) ? new ProcessState(ProcessStates.Running) : new ProcessState(ProcessStates.NotStarted);
+                return _linuxWindowHelper.SearchForWindow(userSessionId) ? new ProcessState(ProcessStates.Ready) : new ProcessState(ProcessStates.Unknown);
             }
             catch (InvalidOperationException)
             {
-                return new ProcessState(ProcessStates.Error, TextResources.NetScalerConnector.XdoToolNotAvailable());
+                return new ProcessState(ProcessStates.Failed, TextResources.NetScalerConnector.XdoToolNotAvailable());
             }
         }
 

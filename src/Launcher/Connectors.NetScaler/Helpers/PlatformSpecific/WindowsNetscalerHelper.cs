@@ -92,9 +92,9 @@ namespace Connectors.NetScaler.Helpers.PlatformSpecific
 
         public ProcessState GetProcessState(Process process, Guid userSessionId)
         {
-            if (process == null) return new ProcessState(ProcessStates.NotStarted);
+            if (process == null) return new ProcessState(ProcessStates.Unknown);
 
-            return new ProcessState(ProcessStates.Running);
+            return new ProcessState(ProcessStates.Ready);
         }
 
         public ConnectionWindow GetConnectionWindow(Process process, Guid userSessionId)

@@ -10,6 +10,6 @@ namespace Connectors.NetScaler.Helpers.Values
         public string LaunchStatusUrl { get; set; }
         public bool IsDesktop { get; set; }
 
-        public RemoteSessionTypes RemoteSessionType => IsDesktop ? RemoteSessionTypes.Desktop : RemoteSessionTypes.PublishedApp;
+        public RemoteSessionTypes RemoteSessionType => IsDesktop ? RemoteSessionTypes.DesktopSession : RemoteSessionTypes.CitrixPublishedApp;
     }
 }

@@ -105,7 +105,7 @@ namespace Connectors.StoreFront.Helpers.PlatformSpecific
             if (process == null)
             {
                 // Return process not running
-                return new ProcessState(ProcessStates.NotRunning);
+                return new ProcessState(ProcessStates.Unknown);
             }
 
             try
@@ -113,11 +113,11 @@ namespace Connectors.StoreFront.Helpers.PlatformSpecific
                 // If window is open, return running
                 if (_linuxWindowHelper.SearchForWindow(userSessionId))
                 {
-                    return new ProcessState(ProcessStates.Running);
+                    return new ProcessState(ProcessStates.Ready);
                 }
 
                 // Else we consider for singleton case that we the Storefront has not been launched
-                return new ProcessState(ProcessStates.NotRunning);
+                return new ProcessState(ProcessStates.Unknown);
             }
             catch (InvalidOperationException)
             {

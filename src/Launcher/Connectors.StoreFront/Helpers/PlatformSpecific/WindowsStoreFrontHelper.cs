@@ -139,10 +139,10 @@ namespace Connectors.StoreFront.Helpers.PlatformSpecific
             // The user session id is not found in window title so we consider Storefront has not been launched
             if (process == null)
             {
-                return new ProcessState(ProcessStates.NotRunning);
+                return new ProcessState(ProcessStates.Unknown);
             }
 
-            return new ProcessState(ProcessStates.Running);
+            return new ProcessState(ProcessStates.Ready);
         }
 
         public System.Diagnostics.Process GetReceiverProcess()

@@ -255,8 +255,8 @@ namespace Connectors.StoreFront.Helpers.StoreFrontApi.Helpers
                 var title = GetChildNodeText(resNode, "title");
                 var resType = GetChildNodeText(resNode, "resourcetype");
                 var sessionType = string.Compare("Citrix.MPS.Desktop", resType, StringComparison.InvariantCultureIgnoreCase) == 0
-                    ? RemoteSessionTypes.Desktop
-                    : RemoteSessionTypes.Application;
+                    ? RemoteSessionTypes.DesktopSession
+                    : RemoteSessionTypes.CitrixPublishedApp;
 
                 var resConfig = new AvailableResource
                 {
