@@ -64,13 +64,13 @@ namespace Connectors.StoreFront.Helpers.StoreFrontApi
         {
             var resUrl = GetResourceUrl(url);
             _logger.LogWithConnectorName(TextResources.StoreFrontConnector.ConnectingToResource(resUrl), LogLevel.Information);
-            var r = await _webHelper.SendRequestGet(resUrl, _settings.Timeout);
-            if (r.StatusCode == HttpStatusCode.Unauthorized)
+            var response = await _webHelper.SendRequestGet(resUrl, _settings.Timeout);
+            if (response.StatusCode == HttpStatusCode.Unauthorized)
             {
                 _logger.LogWithConnectorName(TextResources.StoreFrontConnector.UnauthorizedResponse(), LogLevel.Information);
 
                 // Retrieve the token
-                var token = await GetToken(r);
+                var token = await GetToken(response);
                 if (token == null)
                 {
                     _logger.LogWithConnectorName("Error authenticating: " + TextResources.StoreFrontConnector.ErrorAuthenticating(), LogLevel.Critical);
@@ -79,26 +79,25 @@ namespace Connectors.StoreFront.Helpers.StoreFrontApi
                 // In case we need to add token to the logs, we don't want to send full token by any chance, so we just cut it to 10 symbols
                 var shortToken = token.Substring(0, Math.Min(token.Length, 10));
                 _logger.LogWithConnectorName(TextResources.StoreFrontConnector.GetResourcesRetry(shortToken), LogLevel.Information);
-                r = await _webHelper.SendRequestGet(resUrl, _settings.Timeout, "application/vnd.citrix.resources+xml", token);
+                response = await _webHelper.SendRequestGet(resUrl, _settings.Timeout, "application/vnd.citrix.resources+xml", token);
             }
-            var statusCode = r.StatusCode;
-            if (r.StatusCode != HttpStatusCode.OK)
+            if (response.StatusCode != HttpStatusCode.OK)
             {
-                throw _errorHandler.ThrowHttpError((int)statusCode);
+                throw _errorHandler.ThrowHttpError((int)response.StatusCode);
             }
 
             _logger.LogWithConnectorName(TextResources.StoreFrontConnector.ReadingResourceData(), LogLevel.Information);
-            var str = _webHelper.ReadDataFromStream(r);
+            var resourcesData = _webHelper.ReadDataFromStream(response);
 
             _logger.LogWithConnectorName(TextResources.StoreFrontConnector.ParsingResourceData(), LogLevel.Information);
-            var list = _dataParser.ParseResources(str);
-            foreach (var resource in list)
+            var resources = _dataParser.ParseResources(resourcesData);
+            foreach (var resource in resources)
             {
-                var  s = $"{resource.Title} {resource.StoreWebTitle} {resource.ICAAddress} {resource.Id} RemoteSessionType: {resource.RemoteSessionType}";
-                _logger.LogTrace(TextResources.StoreFrontConnector.FoundResource(s));
+                var resourceInfo = $"{resource.Title} {resource.StoreWebTitle} {resource.ICAAddress} {resource.Id} RemoteSessionType: {resource.RemoteSessionType}";
+                _logger.LogTrace(TextResources.StoreFrontConnector.FoundResource(resourceInfo));
             }
-            _logger.LogWithConnectorName(TextResources.StoreFrontConnector.FinishedParsingResourceData(list.Count), LogLevel.Information);
-            return list;
+            _logger.LogWithConnectorName(TextResources.StoreFrontConnector.FinishedParsingResourceData(resources.Count), LogLevel.Information);
+            return resources;
         }
 
         private async Task<string> GetToken(WebResponse urlResponse)
@@ -107,8 +106,7 @@ namespace Connectors.StoreFront.Helpers.StoreFrontApi
             var data = urlResponse.Headers["WWW-Authenticate"];
             if (string.IsNullOrEmpty(data))
             {
-                var ex = _errorHandler.ThrowDataWasNotFound("WWW-Authenticate header", "GetToken response");
-                throw ex;
+                throw _errorHandler.ThrowDataWasNotFound("WWW-Authenticate header", "GetToken response");
             }
 
             var authHeader = _dataParser.ParseAuthHeader(data);
@@ -119,42 +117,41 @@ namespace Connectors.StoreFront.Helpers.StoreFrontApi
 
             _serviceRepository.Add(authHeader, urlResponse.ResponseUri);
             var formData = _serializer.GenerateTokenXml(authHeader.Realm, authHeader.ServiceRootHint, authHeader.ReqTokenTemplate, new TimeSpan(1, 0, 0));
-            var r = await _webHelper.SendRequestPost(authHeader.Location, formData, _settings.Timeout, contentType: "application/vnd.citrix.requesttoken+xml");
+            var response = await _webHelper.SendRequestPost(authHeader.Location, formData, _settings.Timeout, contentType: "application/vnd.citrix.requesttoken+xml");
 
-            if (r == null)
+            if (response == null)
             {
                 throw _errorHandler.ThrowNoRequiredData("token response");
             }
 
-            if (r.StatusCode == HttpStatusCode.Unauthorized)
+            if (response.StatusCode == HttpStatusCode.Unauthorized)
             {
                 _logger.LogWithConnectorName(TextResources.StoreFrontConnector.UnauthorizedGettingToken(), LogLevel.Information);
-                var tempToken = await GetToken(r);
+                var tempToken = await GetToken(response);
                 _logger.LogWithConnectorName(TextResources.StoreFrontConnector.TempTokenCreated(), LogLevel.Information);
                 _logger.LogWithConnectorName(TextResources.StoreFrontConnector.GetTokenByTempToken(), LogLevel.Information);
-                r = await _webHelper.SendRequestPost(authHeader.Location, formData, _settings.Timeout, tempToken, "application/vnd.citrix.requesttoken+xml");
+                response = await _webHelper.SendRequestPost(authHeader.Location, formData, _settings.Timeout, tempToken, "application/vnd.citrix.requesttoken+xml");
 
-                if (r == null)
+                if (response == null)
                 {
                     throw _errorHandler.ThrowNoRequiredData("token response");
                 }
 
-                var s = _webHelper.ReadDataFromStream(r);
-                var st = _dataParser.ParseToken(s);
-                _tokenRepository.Add(st);
-                return st.Token;
+                var tokenData = _webHelper.ReadDataFromStream(response);
+                var serviceToken = _dataParser.ParseToken(tokenData);
+                _tokenRepository.Add(serviceToken);
+                return serviceToken.Token;
             }
-            if (r.StatusCode != HttpStatusCode.Ambiguous)
+            if (response.StatusCode != HttpStatusCode.Ambiguous)
             {
-                var ex = _errorHandler.ThrowWebError($"GetToken status code = '{r.StatusCode}'");
-                throw ex;
+                throw _errorHandler.ThrowWebError($"GetToken status code = '{response.StatusCode}'");
             }
 
             _logger.LogWithConnectorName(TextResources.StoreFrontConnector.ReadingProtocolData(), LogLevel.Information);
-            var str = _webHelper.ReadDataFromStream(r);
+            var protocolsData = _webHelper.ReadDataFromStream(response);
 
             _logger.LogWithConnectorName(TextResources.StoreFrontConnector.ParsingProtocolData(), LogLevel.Information);
-            var protocols = _dataParser.ParseProtocols(str);
+            var protocols = _dataParser.ParseProtocols(protocolsData);
 
             _logger.LogWithConnectorName(TextResources.StoreFrontConnector.AvailableProtocols(protocols.Count), LogLevel.Information);
             return await SendProtocolResponse(protocols, formData);
@@ -166,32 +163,30 @@ namespace Connectors.StoreFront.Helpers.StoreFrontApi
             var activeProtocol = GetActiveProtocol(protocols);
             var url = protocols[activeProtocol];
             _logger.LogWithConnectorName(TextResources.StoreFrontConnector.TokenInfo(activeProtocol, url), LogLevel.Information);
-            var r = await _webHelper.SendRequestPost(url, data, _settings.Timeout, contentType: "application/vnd.citrix.requesttoken+xml");
+            var response = await _webHelper.SendRequestPost(url, data, _settings.Timeout, contentType: "application/vnd.citrix.requesttoken+xml");
 
-            if (r == null)
+            if (response == null)
             {
                 throw _errorHandler.ThrowNoRequiredData(TextResources.StoreFrontConnector.WebResponseByActiveProtocol());
             }
-            var code = r.StatusCode;
-            if (code != HttpStatusCode.OK)
+            if (response.StatusCode != HttpStatusCode.OK)
             {
-                throw _errorHandler.ThrowWebError(TextResources.StoreFrontConnector.BadStatusCode(code));
+                throw _errorHandler.ThrowWebError(TextResources.StoreFrontConnector.BadStatusCode(response.StatusCode));
             }
 
-            var contentType = r.ContentType;
+            var contentType = response.ContentType;
             if (!contentType.StartsWith("application/vnd.citrix.authenticateresponse-1+xml"))
             {
                 throw _errorHandler.ThrowUnknownValue(contentType, "expected contentType value");
             }
 
             _logger.LogWithConnectorName(TextResources.StoreFrontConnector.StartReadingData(), LogLevel.Information);
-            var url2 = r.ResponseUri;
-            var str = _webHelper.ReadDataFromStream(r);
-            var formsData = _dataParser.ParseForms(str);
+            var responseUri = response.ResponseUri;
+            var formsXml = _webHelper.ReadDataFromStream(response);
+            var formsData = _dataParser.ParseForms(formsXml);
             if (!formsData.TryGetValue("PostBack", out var postBackVal))
             {
-                var ex = _errorHandler.ThrowDataWasNotFound("PostBack", "forms data");
-                throw ex;
+                throw _errorHandler.ThrowDataWasNotFound("PostBack", "forms data");
             }
 
             AddCredentialsFromSettings(formsData);
@@ -199,46 +194,46 @@ namespace Connectors.StoreFront.Helpers.StoreFrontApi
             data = Encoding.UTF8.GetBytes(formData);
 
             _logger.LogWithConnectorName(TextResources.StoreFrontConnector.Authenticating(), LogLevel.Information);
-            var str2 = url2.AbsoluteUri.Replace(url2.AbsolutePath, "");
-            var r2 = await _webHelper.SendRequestPost(str2 + postBackVal, data, _settings.Timeout, contentType: "application/x-www-form-urlencoded");
+            var serverUrl = responseUri.AbsoluteUri.Replace(responseUri.AbsolutePath, "");
+            var authenticationResponse = await _webHelper.SendRequestPost(serverUrl + postBackVal, data, _settings.Timeout, contentType: "application/x-www-form-urlencoded");
 
-            if (r2 == null)
+            if (authenticationResponse == null)
             {
                 throw _errorHandler.ThrowNoRequiredData("authentication response");
             }
 
             _logger.LogWithConnectorName(TextResources.StoreFrontConnector.AuthenticationResponseReceived(), LogLevel.Information);
-            var contentType2 = r2.ContentType;
-            if (contentType2.StartsWith("application/vnd.citrix.authenticateresponse-1+xml"))
+            var authenticationContentType = authenticationResponse.ContentType;
+            if (authenticationContentType.StartsWith("application/vnd.citrix.authenticateresponse-1+xml"))
             {
-                var ex = TextResources.StoreFrontConnector.AuthenticationFailed();
-                _logger.LogWithConnectorName(ex, LogLevel.Critical);
-                throw _errorHandler.ThrowAuthenticationError(ex);
+                var message = TextResources.StoreFrontConnector.AuthenticationFailed();
+                _logger.LogWithConnectorName(message, LogLevel.Critical);
+                throw _errorHandler.ThrowAuthenticationError(message);
             }
 
-            if (!contentType2.StartsWith("application/vnd.citrix.requesttokenresponse+xml"))
+            if (!authenticationContentType.StartsWith("application/vnd.citrix.requesttokenresponse+xml"))
             {
-                throw _errorHandler.ThrowUnknownValue(contentType2, "authentication response. Expected: 'application/vnd.citrix.requesttokenresponse+xml'");
+                throw _errorHandler.ThrowUnknownValue(authenticationContentType, "authentication response. Expected: 'application/vnd.citrix.requesttokenresponse+xml'");
             }
 
             _logger.LogWithConnectorName(TextResources.StoreFrontConnector.AuthenticationSucceeded(), LogLevel.Information);
-            var s = _webHelper.ReadDataFromStream(r2);
-            var st = _dataParser.ParseToken(s);
-            _tokenRepository.Add(st);
-            return st.Token;
+            var tokenData = _webHelper.ReadDataFromStream(authenticationResponse);
+            var serviceToken = _dataParser.ParseToken(tokenData);
+            _tokenRepository.Add(serviceToken);
+            return serviceToken.Token;
         }
 
         public async Task<string> GetICAContent(string icaAddress, Uri url)
         {
             _logger.LogWithConnectorName(TextResources.StoreFrontConnector.PreparingToRequestIca(), LogLevel.Information);
-            var str = await DownloadContent(icaAddress, url);
+            var icaContent = await DownloadContent(icaAddress, url);
 
-            if (str == null)
+            if (icaContent == null)
             {
                 throw _errorHandler.ThrowNoRequiredData("ICA content data");
             }
 
-            return str;
+            return icaContent;
         }
 
         private async Task<string> DownloadContent(string icaAddress, Uri url)
@@ -257,14 +252,14 @@ namespace Connectors.StoreFront.Helpers.StoreFrontApi
             {
                 _logger.LogWithConnectorName(TextResources.StoreFrontConnector.GettingIcaContent(trialCount), LogLevel.Information);
                 var token = GetAuthToken(url);
-                var r = await _webHelper.SendRequestPost(icaAddress, data, _settings.Timeout, token, "application/vnd.citrix.launchparams+xml", "application/vnd.citrix.launchdata+xml");
+                var response = await _webHelper.SendRequestPost(icaAddress, data, _settings.Timeout, token, "application/vnd.citrix.launchparams+xml", "application/vnd.citrix.launchdata+xml");
 
-                if (r == null)
+                if (response == null)
                 {
                     throw _errorHandler.ThrowWebError(TextResources.StoreFrontConnector.CantGetIcaResponse());
                 }
 
-                var icaXmlData = GetIcaXmlData(r);
+                var icaXmlData = GetIcaXmlData(response);
                 switch (icaXmlData.Status)
                 {
                     case ICAStatus.Success:
@@ -298,14 +293,14 @@ namespace Connectors.StoreFront.Helpers.StoreFrontApi
             }
 
             _logger.LogWithConnectorName(TextResources.StoreFrontConnector.ReadingIcaFromStream(), LogLevel.Information);
-            var str = _webHelper.ReadDataFromStream(icaResponse);
-            if (string.IsNullOrEmpty(str))
+            var icaXml = _webHelper.ReadDataFromStream(icaResponse);
+            if (string.IsNullOrEmpty(icaXml))
             {
                 throw _errorHandler.ThrowNoRequiredData("ica response data");
             }
 
             _logger.LogWithConnectorName(TextResources.StoreFrontConnector.ParsingIcaXml(), LogLevel.Information);
-            var icaXmlData = _dataParser.ParseICA(str);
+            var icaXmlData = _dataParser.ParseICA(icaXml);
 
             if (icaXmlData == null)
             {
@@ -361,22 +356,22 @@ namespace Connectors.StoreFront.Helpers.StoreFrontApi
 
         private string GetAuthToken(Uri url)
         {
-            var id = GetResourceUrl(url);
-            var value = _serviceRepository.GetValue(id.ToString());
-            if (value == null)
+            var resourceUrl = GetResourceUrl(url);
+            var service = _serviceRepository.GetValue(resourceUrl.ToString());
+            if (service == null)
             {
-                _logger.LogWithConnectorName(TextResources.StoreFrontConnector.NoServiceForUrl(id), LogLevel.Information);
+                _logger.LogWithConnectorName(TextResources.StoreFrontConnector.NoServiceForUrl(resourceUrl), LogLevel.Information);
                 return null;
             }
 
-            var value2 = _tokenRepository.GetValue(value);
-            if (value2 == null)
+            var token = _tokenRepository.GetValue(service);
+            if (token == null)
             {
-                _logger.LogWithConnectorName(TextResources.StoreFrontConnector.NoTokenForUrl(value), LogLevel.Information);
+                _logger.LogWithConnectorName(TextResources.StoreFrontConnector.NoTokenForUrl(service), LogLevel.Information);
                 return null;
             }
 
-            return value2;
+            return token;
         }
 
         private static Uri GetResourceUrl(Uri url) =>

@@ -21,13 +21,13 @@ namespace Connectors.StoreFront.Helpers.StoreFrontApi.Repositories
 
         public void Add(AuthHeader header, Uri responseUri)
         {
-            var str = header.ServiceRootHint;
-            SaveService(header, str);
+            var serviceRootHint = header.ServiceRootHint;
+            SaveService(header, serviceRootHint);
             var absolutePath = responseUri.AbsolutePath;
             var absoluteUri = responseUri.AbsoluteUri;
-            if (str.EndsWith(absolutePath, StringComparison.InvariantCultureIgnoreCase) || absoluteUri.StartsWith(str, StringComparison.InvariantCultureIgnoreCase))
+            if (serviceRootHint.EndsWith(absolutePath, StringComparison.InvariantCultureIgnoreCase) || absoluteUri.StartsWith(serviceRootHint, StringComparison.InvariantCultureIgnoreCase))
             {
-                if (!string.Equals(str, absoluteUri, StringComparison.InvariantCultureIgnoreCase))
+                if (!string.Equals(serviceRootHint, absoluteUri, StringComparison.InvariantCultureIgnoreCase))
                 {
                     SaveService(header, absoluteUri);
                 }
@@ -42,12 +42,12 @@ namespace Connectors.StoreFront.Helpers.StoreFrontApi.Repositories
 
         public string GetValue(string id)
         {
-            if (!_services.TryGetValue(id, out var b))
+            if (!_services.TryGetValue(id, out var header))
             {
                 return null;
             }
 
-            return b.Realm;
+            return header.Realm;
         }
     }
 }

@@ -19,12 +19,12 @@ namespace Connectors.StoreFront.Helpers.StoreFrontApi.Repositories
 
         public string GetValue(string id)
         {
-            if (!_tokens.TryGetValue(id, out var b))
+            if (!_tokens.TryGetValue(id, out var token))
             {
                 return null;
             }
 
-            return b.Token;
+            return token.Token;
         }
     }
 }
