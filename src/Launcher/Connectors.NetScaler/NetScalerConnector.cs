@@ -106,16 +106,16 @@ namespace Connectors.NetScaler {
 
             LogMessage(NetScalerTexts.StartingIcaFile());
             _processId = _processHelper.StartProcess(startInfo);
-            bool onStart = await GetProcessStatus(UserSessionId, _processId);
+            bool processStarted = await GetProcessStatus(UserSessionId, _processId);
 
-            if (onStart) {
+            if (processStarted) {
                 LogMessage(NetScalerTexts.ProcessFound());
                 Process process = _platformNetscalerHelper.GetWficaProcess(UserSessionId, _processId);
                 NotifyNewConnectionWindow(process);
                 LogMessage(NetScalerTexts.ConnectionDone());
             }
             
-            return onStart;
+            return processStarted;
         }
 
         protected override async Task Monitor() {
@@ -138,12 +138,11 @@ namespace Connectors.NetScaler {
         private async Task<bool> GetProcessStatus(Guid userSessionId, int? processId) {
             LogMessage(NetScalerTexts.WaitingForProcessStart());
             System.Threading.Thread.Sleep(2000);
-            var status = await WaitForProcessStart(() => {
+            return await WaitForProcessStart(() => {
                 var process = _platformNetscalerHelper.GetWficaProcess(userSessionId, processId);
                 return _platformNetscalerHelper.GetProcessState(process, userSessionId);
             }
             );
-            return status;
         }
 
         private void NotifyNewConnectionWindow(Process process) {

@@ -94,17 +94,12 @@ namespace Connectors.RDS.Windows
                 UseShellExecute = true
             };
 
-            var processId = ProcessHelper.StartProcess(startInfo);
-            return processId;
+            return ProcessHelper.StartProcess(startInfo);
         }
 
         protected override string GetPassword(string password)
         {
-            var p = _cryptProtect.EncryptPassword(password);
-
-            var result = $"password 51:b:{p}";
-
-            return result;
+            return $"password 51:b:{_cryptProtect.EncryptPassword(password)}";
         }
 
         protected override async Task Monitor()
@@ -187,7 +182,7 @@ namespace Connectors.RDS.Windows
         {
             var rect = Win32WindowHelper.GetWindowRectangle(process.MainWindowHandle);
 
-            var connectionWindow = new ConnectionWindow
+            return new ConnectionWindow
             {
                 IsOpened = true,
                 UserSessionId = userSessionId,
@@ -196,7 +191,6 @@ namespace Connectors.RDS.Windows
                 WindowHeight = rect.Height,
                 WindowWidth = rect.Width
             };
-            return connectionWindow;
         }
 
         private static void SuppressCertificateErrors(string serverName, string gateway)

@@ -6,7 +6,6 @@ using Launcher.Presentation.Base.Configuration.LaunchersHub;
 using Launcher.Presentation.Base.Configuration.Runtime;
 using Launcher.Services.Shutdown;
 using Microsoft.Extensions.Configuration;
-using ConfigurationExtensions = Launcher.Presentation.Base.Configuration.Connector.ConfigurationExtensions;
 
 namespace Launcher.Presentation.Base.Configuration
 {

@@ -17,7 +17,6 @@ using Microsoft.Extensions.Logging;
 using Serilog;
 using Serilog.Events;
 using Serilog.Extensions.Logging;
-using ConfigurationExtensions = Microsoft.Extensions.Configuration.ConfigurationExtensions;
 
 namespace Launcher.Presentation.Base.Runner
 {
@@ -111,7 +110,7 @@ namespace Launcher.Presentation.Base.Runner
                                                  options.LogType = LogType.File;
                                                  options.ConsoleSinkMinimumLogLevel = this.HasConsoleLogger
                                                                                           ? LogEventLevel.Warning
-                                                                                          : (LogEventLevel?) null;
+                                                                                          : null;
                                              },
                                                                          logFilePathProvider:
                                                                          new LogFilePathProvider(logFileName),

@@ -15,7 +15,7 @@ using Microsoft.Win32;
 
 namespace Connectors.NetScaler.Helpers.PlatformSpecific
 {
-    using STextResources = TextResources.NetScalerConnector;
+    using NetScalerTexts = TextResources.NetScalerConnector;
     public class WindowsNetscalerHelper : IPlatformNetscalerHelper
     {
         private readonly IReceiverWindowHelper _receiverWindowHelper;
@@ -61,9 +61,9 @@ namespace Connectors.NetScaler.Helpers.PlatformSpecific
 
         public async Task WaitForReceiverConnectionClose(Guid userSessionId, int? processId)
         {
-            _logger.LogWithConnectorName(STextResources.WaitingForWindowToClose(userSessionId), LogLevel.Information);
+            _logger.LogWithConnectorName(NetScalerTexts.WaitingForWindowToClose(userSessionId), LogLevel.Information);
             await _receiverWindowHelper.WaitForWindowClose(userSessionId);
-            _logger.LogWithConnectorName(STextResources.ConnectionWindowClosed(userSessionId), LogLevel.Information);
+            _logger.LogWithConnectorName(NetScalerTexts.ConnectionWindowClosed(userSessionId), LogLevel.Information);
         }
 
         public void StopReceiverConnection(Guid userSessionId, int? processId)
@@ -73,16 +73,16 @@ namespace Connectors.NetScaler.Helpers.PlatformSpecific
 
                 if (_receiverWindowHelper.CloseWindow(userSessionId))
                 {
-                    _logger.LogWithConnectorName(STextResources.WindowClosed(userSessionId));
+                    _logger.LogWithConnectorName(NetScalerTexts.WindowClosed(userSessionId));
                 }
                 else
                 {
-                    _logger.LogWithConnectorName(STextResources.NoCloseConfirmationForWindow(userSessionId), LogLevel.Warning);
+                    _logger.LogWithConnectorName(NetScalerTexts.NoCloseConfirmationForWindow(userSessionId), LogLevel.Warning);
                 }
                 return;
             }
 
-            _logger.LogWithConnectorName(STextResources.WindowAlreadyClosed());
+            _logger.LogWithConnectorName(NetScalerTexts.WindowAlreadyClosed());
         }
 
         public Process GetWficaProcess(Guid userSessionId, int? processId)

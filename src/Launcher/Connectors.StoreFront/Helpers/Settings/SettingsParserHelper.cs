@@ -46,7 +46,7 @@ namespace Connectors.StoreFront.Helpers.Settings
         /// </summary>
         /// <param name="key">Name of data to return.</param>
         /// <returns>Value.</returns>
-        public int? GetIntegerValueFromSettings(string key) => _data.TryGetValue(key, out var value) && int.TryParse(value, out var intVal) ? intVal : (int?)null;
+        public int? GetIntegerValueFromSettings(string key) => _data.TryGetValue(key, out var value) && int.TryParse(value, out var intVal) ? intVal : null;
 
         /// <summary>
         /// Value exists.

@@ -79,7 +79,7 @@ namespace Connectors.StoreFront.Helpers.Settings
                 .Where(x => actualParameters.ContainsKey(x.Key))
                 .ToDictionary(
                     x => x.Value,
-                    x => actualParameters[x.Key].ToString());
+                    x => actualParameters[x.Key]);
 
             return settings;
         }
