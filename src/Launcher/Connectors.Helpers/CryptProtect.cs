@@ -157,7 +157,7 @@ namespace Connectors.Helpers
                 ref entropyBlob,
                 IntPtr.Zero,
                 ref promptStruct,
-                4 + 1,
+                CRYPTPROTECT_LOCAL_MACHINE | CRYPTPROTECT_UI_FORBIDDEN,
                 ref cipherTextBlob);
 
             // Check the result and throw an exception if not successfull...

@@ -11,6 +11,7 @@ using Connectors.StoreFront.Helpers.Extensions;
 using Connectors.StoreFront.Helpers.PlatformSpecific;
 using Connectors.StoreFront.Helpers.Settings;
 using Connectors.StoreFront.Helpers.StoreFrontApi.Entities;
+using Connectors.StoreFront.Helpers.StoreFrontApi.Helpers;
 using Connectors.StoreFront.Helpers.StoreFrontApi.Helpers.Interfaces;
 using Connectors.StoreFront.Helpers.StoreFrontApi.Interfaces;
 using Connectors.StoreFront.Helpers.StoreFrontApi.Repositories.Interfaces;
@@ -79,7 +80,7 @@ namespace Connectors.StoreFront.Helpers.StoreFrontApi
                 // In case we need to add token to the logs, we don't want to send full token by any chance, so we just cut it to 10 symbols
                 var shortToken = token.Substring(0, Math.Min(token.Length, 10));
                 _logger.LogWithConnectorName(TextResources.StoreFrontConnector.GetResourcesRetry(shortToken), LogLevel.Information);
-                response = await _webHelper.SendRequestGet(resUrl, _settings.Timeout, "application/vnd.citrix.resources+xml", token);
+                response = await _webHelper.SendRequestGet(resUrl, _settings.Timeout, ContentType.AppResources, token);
             }
             if (response.StatusCode != HttpStatusCode.OK)
             {
@@ -117,7 +118,7 @@ namespace Connectors.StoreFront.Helpers.StoreFrontApi
 
             _serviceRepository.Add(authHeader, urlResponse.ResponseUri);
             var formData = _serializer.GenerateTokenXml(authHeader.Realm, authHeader.ServiceRootHint, authHeader.ReqTokenTemplate, new TimeSpan(1, 0, 0));
-            var response = await _webHelper.SendRequestPost(authHeader.Location, formData, _settings.Timeout, contentType: "application/vnd.citrix.requesttoken+xml");
+            var response = await _webHelper.SendRequestPost(authHeader.Location, formData, _settings.Timeout, contentType: ContentType.AppRequestToken);
 
             if (response == null)
             {
@@ -130,7 +131,7 @@ namespace Connectors.StoreFront.Helpers.StoreFrontApi
                 var tempToken = await GetToken(response);
                 _logger.LogWithConnectorName(TextResources.StoreFrontConnector.TempTokenCreated(), LogLevel.Information);
                 _logger.LogWithConnectorName(TextResources.StoreFrontConnector.GetTokenByTempToken(), LogLevel.Information);
-                response = await _webHelper.SendRequestPost(authHeader.Location, formData, _settings.Timeout, tempToken, "application/vnd.citrix.requesttoken+xml");
+                response = await _webHelper.SendRequestPost(authHeader.Location, formData, _settings.Timeout, tempToken, ContentType.AppRequestToken);
 
                 if (response == null)
                 {
@@ -163,7 +164,7 @@ namespace Connectors.StoreFront.Helpers.StoreFrontApi
             var activeProtocol = GetActiveProtocol(protocols);
             var url = protocols[activeProtocol];
             _logger.LogWithConnectorName(TextResources.StoreFrontConnector.TokenInfo(activeProtocol, url), LogLevel.Information);
-            var response = await _webHelper.SendRequestPost(url, data, _settings.Timeout, contentType: "application/vnd.citrix.requesttoken+xml");
+            var response = await _webHelper.SendRequestPost(url, data, _settings.Timeout, contentType: ContentType.AppRequestToken);
 
             if (response == null)
             {
@@ -175,7 +176,7 @@ namespace Connectors.StoreFront.Helpers.StoreFrontApi
             }
 
             var contentType = response.ContentType;
-            if (!contentType.StartsWith("application/vnd.citrix.authenticateresponse-1+xml"))
+            if (!contentType.StartsWith(ContentType.AppAuthResponse))
             {
                 throw _errorHandler.ThrowUnknownValue(contentType, "expected contentType value");
             }
@@ -195,7 +196,7 @@ namespace Connectors.StoreFront.Helpers.StoreFrontApi
 
             _logger.LogWithConnectorName(TextResources.StoreFrontConnector.Authenticating(), LogLevel.Information);
             var serverUrl = responseUri.AbsoluteUri.Replace(responseUri.AbsolutePath, "");
-            var authenticationResponse = await _webHelper.SendRequestPost(serverUrl + postBackVal, data, _settings.Timeout, contentType: "application/x-www-form-urlencoded");
+            var authenticationResponse = await _webHelper.SendRequestPost(serverUrl + postBackVal, data, _settings.Timeout, contentType: ContentType.AppForm);
 
             if (authenticationResponse == null)
             {
@@ -204,14 +205,14 @@ namespace Connectors.StoreFront.Helpers.StoreFrontApi
 
             _logger.LogWithConnectorName(TextResources.StoreFrontConnector.AuthenticationResponseReceived(), LogLevel.Information);
             var authenticationContentType = authenticationResponse.ContentType;
-            if (authenticationContentType.StartsWith("application/vnd.citrix.authenticateresponse-1+xml"))
+            if (authenticationContentType.StartsWith(ContentType.AppAuthResponse))
             {
                 var message = TextResources.StoreFrontConnector.AuthenticationFailed();
                 _logger.LogWithConnectorName(message, LogLevel.Critical);
                 throw _errorHandler.ThrowAuthenticationError(message);
             }
 
-            if (!authenticationContentType.StartsWith("application/vnd.citrix.requesttokenresponse+xml"))
+            if (!authenticationContentType.StartsWith(ContentType.AppRequestTokenResponse))
             {
                 throw _errorHandler.ThrowUnknownValue(authenticationContentType, "authentication response. Expected: 'application/vnd.citrix.requesttokenresponse+xml'");
             }
@@ -252,7 +253,7 @@ namespace Connectors.StoreFront.Helpers.StoreFrontApi
             {
                 _logger.LogWithConnectorName(TextResources.StoreFrontConnector.GettingIcaContent(trialCount), LogLevel.Information);
                 var token = GetAuthToken(url);
-                var response = await _webHelper.SendRequestPost(icaAddress, data, _settings.Timeout, token, "application/vnd.citrix.launchparams+xml", "application/vnd.citrix.launchdata+xml");
+                var response = await _webHelper.SendRequestPost(icaAddress, data, _settings.Timeout, token, ContentType.AppLaunchParams, ContentType.AppLaunchData);
 
                 if (response == null)
                 {

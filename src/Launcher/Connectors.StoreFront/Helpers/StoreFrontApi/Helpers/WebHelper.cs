@@ -149,7 +149,7 @@ namespace Connectors.StoreFront.Helpers.StoreFrontApi.Helpers
         /// <param name="contentType">Content type.</param>
         /// <param name="accept">Accept header.</param>
         /// <returns>HTTP response.</returns>
-        public async Task<HttpWebResponse> SendRequestPost(string url, byte[] data, int timeout, string tmpToken = null, string contentType = "application/vnd.citrix.requesttoken+xml", string accept = null)
+        public async Task<HttpWebResponse> SendRequestPost(string url, byte[] data, int timeout, string tmpToken = null, string contentType = ContentType.AppRequestToken, string accept = null)
         {
             _logger.LogWithConnectorName(TextResources.StoreFrontConnector.SendingPostRequest(url, data.Length), LogLevel.Information);
             HttpWebRequest webRequest;
