@@ -91,13 +91,25 @@ namespace Launcher.Tests.Connectors
                 Events(await WhenIn(id, "Failed")));
         }
 
-        [Fact]
-        public async Task RdpConnectsToTheRdpServerAndEndsWhenTheClientExits()
+        [Theory]
+        [InlineData(null, 0)]
+        [InlineData("TRACE", 10)] // The client logs all along a 10 s session, more than a pipe holds.
+        public async Task RdpConnectsToTheRdpServerAndEndsWhenTheClientExits(string clientLogLevel, int sessionSeconds)
         {
-            var id = await Request("rdp", "127.0.0.1", new { displayConfiguration = "fullscreen", suppressCertWarn = "true" });
-            await CloseWindow(id);
+            Environment.SetEnvironmentVariable("WLOG_LEVEL", clientLogLevel);
+            try
+            {
+                var id = await Request("rdp", "127.0.0.1", new { displayConfiguration = "fullscreen", suppressCertWarn = "true" });
+                await Connected(id);
+                await Task.Delay(TimeSpan.FromSeconds(sessionSeconds));
+                await CloseWindow(id);
 
-            Assert.Equal(new[] { "SessionReceived", "ConnectionEnded" }, Events(await WhenIn(id, "Ended")));
+                Assert.Equal(new[] { "SessionReceived", "ConnectionEnded" }, Events(await WhenIn(id, "Ended")));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("WLOG_LEVEL", null);
+            }
         }
 
         [Fact]

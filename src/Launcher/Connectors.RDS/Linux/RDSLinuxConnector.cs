@@ -17,6 +17,8 @@ namespace Connectors.RDS.Linux
 		private readonly ILinuxWindowHelper _linuxWindowHelper;
 
 		private Process _process;
+		private Task<string> _standardOutput;
+		private Task<string> _standardError;
 
 		public RDSLinuxConnector(Guid userSessionId, IConnectorEventHandler connectorEventHandler,
 			IConnectorFocusService connectorFocusService, ConnectorSettings connectorSettings,
@@ -83,6 +85,10 @@ namespace Connectors.RDS.Linux
 			}
 
 			process.StandardInput.Close();
+
+			// The client's output is read all along, so that it never blocks on a full pipe.
+			_standardOutput = process.StandardOutput.ReadToEndAsync();
+			_standardError = process.StandardError.ReadToEndAsync();
 			return process;
 		}
 
@@ -133,6 +139,7 @@ namespace Connectors.RDS.Linux
 			if (_process != null)
 			{
 				ProcessHelper.KillProcess(_process.Id);
+				_process.Dispose();
 				_process = null;
 			}
 
@@ -150,9 +157,7 @@ namespace Connectors.RDS.Linux
 			// Process can not connect or user closed the application, an error output is written
 			if (process.HasExited)
 			{
-				using var errorReader = process.StandardError;
-				using var outputReader = process.StandardOutput;
-				var errorMessage = LinuxErrorsHelper.GetErrorMessageFromOutput(errorReader.ReadToEnd(), outputReader.ReadToEnd());
+				var errorMessage = LinuxErrorsHelper.GetErrorMessageFromOutput(_standardError.Result, _standardOutput.Result);
 				return new ProcessState(ProcessStates.Failed, errorMessage);
 			}
 

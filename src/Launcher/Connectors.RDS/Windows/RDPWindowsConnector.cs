@@ -54,10 +54,12 @@ namespace Connectors.RDS.Windows
                 var filter = !string.IsNullOrEmpty(searchFilter) ? " AND " + searchFilter : "";
 
                 using (var searcher = new ManagementObjectSearcher($"Select * From Win32_Process Where ParentProcessID={processId}{filter}"))
+                using (var results = searcher.Get())
                 {
-                    foreach (var obj in searcher.Get())
+                    foreach (var obj in results)
                     {
                         var pid = System.Convert.ToInt32(obj["ProcessID"]);
+                        obj.Dispose();
                         var process = Process.GetProcessById(pid);
                         processes.Add(process);
                     }

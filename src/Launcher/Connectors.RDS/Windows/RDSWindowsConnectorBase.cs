@@ -211,7 +211,7 @@ namespace Connectors.RDS.Windows
             var regkey = Registry.CurrentUser.OpenSubKey(regPathLocalDevices, true);
             var value = string.IsNullOrWhiteSpace(gateway) ? serverName : $"{serverName};{gateway}";
 
-            regkey?.DeleteValue(value);
+            regkey?.DeleteValue(value, false);
         }
 
         /// <summary>
