@@ -72,6 +72,15 @@ namespace Launcher.Tests.Connectors
         }
 
         [Fact]
+        public async Task StoreFrontFailsWithoutAResourceAndLogsWhy()
+        {
+            var id = await Request("storefront", StoreUrl, new { displayConfiguration = "1024x768" });
+
+            Assert.Equal(new[] { "SessionReceived", "ConnectionFailed" }, Events(await WhenIn(id, "Failed")));
+            Assert.Contains($"[StoreFrontConnector {id}]: '{TextResources.CommonConnector.ExceptionThrown(TextResources.StoreFrontConnector.RequiredParameterNotSpecified("resource"))}", Log());
+        }
+
+        [Fact]
         public async Task NetScalerOpensThePublishedAppThroughTheGatewayAndEndsWhenItsWindowCloses()
         {
             var id = await Request("netscaler", ApplianceHost.Url.ToString(), new { resource = "Notepad", displayConfiguration = "fullscreen" });

@@ -91,15 +91,18 @@ namespace Launcher.Tests.Support
             (await ApplianceHost.Get("control/launchers")).EnumerateArray()
             .Single(l => l.GetProperty("name").GetString() == Name).GetProperty("userSessions").GetInt32();
 
+        /// <summary>What the launcher has logged so far.</summary>
+        public static string Log()
+        {
+            using var log = new StreamReader(new FileStream(_logFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
+            return log.ReadToEnd();
+        }
+
         /// <summary>Waits until the launcher logs the user session's connection as successful: the appliance is not told.</summary>
         public static Task Connected(Guid userSessionId)
         {
             var line = $"UserSession {userSessionId} {TextResources.Launcher.ConnectionEventReceived()}, Event Type ConnectionSuccessful";
-            return Until(() =>
-            {
-                using var log = new StreamReader(new FileStream(_logFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
-                return Task.FromResult(log.ReadToEnd().Contains(line));
-            });
+            return Until(() => Task.FromResult(Log().Contains(line)));
         }
 
         /// <summary>Closes the user session's X window once the launcher watches it.</summary>

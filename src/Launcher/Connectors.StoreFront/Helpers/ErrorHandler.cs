@@ -35,7 +35,7 @@ namespace Connectors.StoreFront.Helpers
 
         public Exception ThrowNoRequiredData(string message)
         {
-            return new ArgumentNullException(TextResources.StoreFrontConnector.NoRequiredData(message));
+            return new ArgumentNullException(null, TextResources.StoreFrontConnector.NoRequiredData(message));
         }
 
         public Exception ThrowFileIOError(string error, string message)
@@ -50,7 +50,7 @@ namespace Connectors.StoreFront.Helpers
 
         public Exception ThrowRequiredParameterMissed(string parameter)
         {
-            return new ArgumentNullException(TextResources.StoreFrontConnector.RequiredParameterNotSpecified(parameter));
+            return new ArgumentNullException(parameter, TextResources.StoreFrontConnector.RequiredParameterNotSpecified(parameter));
         }
 
         public Exception ThrowSecurityProtocolError(string protocol, string defaultValue)

@@ -58,10 +58,10 @@ namespace Connectors.StoreFront.Helpers.PlatformSpecific
             _logger.LogWithConnectorName(TextResources.StoreFrontConnector.WritingToFile(icaTemplateName), LogLevel.Information);
             File.WriteAllText(icaTemplateName, permissions);
 
-            System.Diagnostics.Process.Start(Environment.ExpandEnvironmentVariables("%windir%\\system32\\reg.exe"),
+            using var import = System.Diagnostics.Process.Start(Environment.ExpandEnvironmentVariables("%windir%\\system32\\reg.exe"),
                 $"import \"{icaTemplateName}\"");
 
-            await Task.Delay(2000);
+            await import.WaitForExitAsync();
 
             File.Delete(icaTemplateName);
         }
@@ -73,10 +73,13 @@ namespace Connectors.StoreFront.Helpers.PlatformSpecific
                 return _connectorSettings.ReceiverPath;
             }
 
-            var icaHandler = Registry.ClassesRoot.OpenSubKey(".ica")?.GetValue(null)?.ToString() ??
-                Registry.ClassesRoot.OpenSubKey(@"CitrixICAClient")?.GetValue(null)?.ToString();
+            using var icaKey = Registry.ClassesRoot.OpenSubKey(".ica");
+            using var citrixIcaClientKey = Registry.ClassesRoot.OpenSubKey(@"CitrixICAClient");
+            var icaHandler = icaKey?.GetValue(null)?.ToString() ??
+                citrixIcaClientKey?.GetValue(null)?.ToString();
 
-            var icaRegistryOpen = Registry.ClassesRoot.OpenSubKey($@"{icaHandler}\shell\open\command")?.GetValue(null)?.ToString();
+            using var icaOpenCommandKey = Registry.ClassesRoot.OpenSubKey($@"{icaHandler}\shell\open\command");
+            var icaRegistryOpen = icaOpenCommandKey?.GetValue(null)?.ToString();
             string icaPath = icaRegistryOpen?.Split('"')[1];
             
             if (icaHandler == null || icaRegistryOpen == null)

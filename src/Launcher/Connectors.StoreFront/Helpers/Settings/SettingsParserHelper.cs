@@ -38,7 +38,7 @@ namespace Connectors.StoreFront.Helpers.Settings
         public bool GetBoolValueFromString(string key)
         {
             _data.TryGetValue(key, out var value);
-            return Convert.ToBoolean(value);
+            return bool.TryParse(value, out var parsed) && parsed;
         }
 
         /// <summary>
