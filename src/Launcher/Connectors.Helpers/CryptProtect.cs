@@ -160,12 +160,6 @@ namespace Connectors.Helpers
                 CRYPTPROTECT_LOCAL_MACHINE | CRYPTPROTECT_UI_FORBIDDEN,
                 ref cipherTextBlob);
 
-            // Check the result and throw an exception if not successfull...
-            if (!success)
-            {
-                throw new Exception(TextResources.ConnectorHelpers.EncryptionFailed());
-            }
-
             // Free the memory if needed
             if (plainText.pbData != IntPtr.Zero)
             {
@@ -176,6 +170,12 @@ namespace Connectors.Helpers
             if (entropyBlob.pbData != IntPtr.Zero)
             {
                 Marshal.FreeHGlobal(entropyBlob.pbData);
+            }
+
+            // Check the result and throw an exception if not successfull...
+            if (!success)
+            {
+                throw new Exception(TextResources.ConnectorHelpers.EncryptionFailed());
             }
 
             // Get the encrypted text into a managed byte array

@@ -23,13 +23,16 @@ namespace Launcher.Tests.Helpers
 
             Assert.Equal("/opt/my client/run", startInfo.FileName);
             Assert.Equal("-u user1@lab -p pa$word 42 srv", startInfo.Arguments);
+
+            var configuredByName = _processHelper.BuildProcessStartInfo(new Dictionary<string, string> { ["commandLine"] = "client --config client.conf" }, credentials);
+            Assert.Equal(("client", "--config client.conf"), (configuredByName.FileName, configuredByName.Arguments));
         }
 
         [Theory]
         [InlineData("a=1\ntitle=x\nb=2", "a=1\nTitle=id\nb=2")]
-        [InlineData("a=1\nTitle=x", "a=1\nTitle=x")]
+        [InlineData("a=1\nTitle=x", "a=1\nTitle=id")]
         [InlineData("a=1\n", "a=1\n")]
-        public void ReplacesAWholeLineThatEndsWithANewLine(string content, string expected)
+        public void ReplacesAWholeLineUpToItsNewLineOrTheEnd(string content, string expected)
         {
             Assert.Equal(expected, content.ReplaceLine("Title=", "Title=id"));
         }

@@ -36,6 +36,6 @@ namespace Connectors.Helpers.CommandLine
         }
 
         private static string RemoveSubstringAndTrim(string commandLine, string fileName)
-            => commandLine.Replace(fileName, string.Empty).Trim();
+            => commandLine.Remove(commandLine.IndexOf(fileName, StringComparison.Ordinal), fileName.Length).Trim();
     }
 }

@@ -20,7 +20,7 @@ namespace Connectors.Helpers.Extensions
 
             if (lineEndIndex == -1)
             {
-                return content;
+                lineEndIndex = content.Length;
             }
 
             return content.Substring(0, lineIndex) + lineReplacement + content.Substring(lineEndIndex);
