@@ -37,6 +37,8 @@ namespace Launcher.Tests.Connectors
         {
             var id = await Request("horizon", "https://horizon.lab", new { resource = "Desktop" });
             await Connected(id);
+            // Ready at the first check, one check interval after the start.
+            Assert.Contains($"[HorizonConnector {id}]: '{TextResources.CommonConnector.ResponseReceived(0.5)}'", Log());
             // The stand-in client, started by the launcher in this process, stays connected as "sleep infinity".
             Run("pkill", $"-P {Environment.ProcessId} -fx \"sleep infinity\"");
 

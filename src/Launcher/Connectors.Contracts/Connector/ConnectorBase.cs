@@ -218,7 +218,7 @@ namespace Connectors.Contracts.Connector
                         await OnConnectionFailed(errorMessage);
                         return false;
                     case ProcessStates.Ready:
-                        var message = TextResources.CommonConnector.ResponseReceived(Math.Round(i * delayInMillis / 1000.0, 2));
+                        var message = TextResources.CommonConnector.ResponseReceived(Math.Round((i + 1) * delayInMillis / 1000.0, 2));
                         LogMessage(message);
                         await OnConnectionSucceeded(TextResources.CommonConnector.ConnectionObtained());
                         return true;
