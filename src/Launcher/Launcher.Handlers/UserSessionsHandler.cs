@@ -174,13 +174,20 @@ namespace Launcher.Handlers
             this._asyncMonitor.Enter(userSessionId);
             if (!this._blackList.Remove(userSessionId))
             {
-                await this._userSessionHelper.OnUserSessionReceived(userSessionId);
-                this._connectors[userSessionId] = connector;            
-                this._activityViewModel.AddUserSession(new ActiveUserSession(userSessionId,
-                    sessionSettings.Environment,
-                    sessionSettings.Credentials.ToFullNameString(),
-                    DateTime.Now));
-                this._asyncMonitor.Exit(userSessionId);
+                try
+                {
+                    await this._userSessionHelper.OnUserSessionReceived(userSessionId);
+                    this._connectors[userSessionId] = connector;            
+                    this._activityViewModel.AddUserSession(new ActiveUserSession(userSessionId,
+                        sessionSettings.Environment,
+                        sessionSettings.Credentials.ToFullNameString(),
+                        DateTime.Now));
+                }
+                finally
+                {
+                    this._asyncMonitor.Exit(userSessionId);
+                }
+
                 await connector.StartConnection();
             }
             else

@@ -32,6 +32,9 @@ namespace Launcher.Tests.Handlers
 
             _appliance.LoginState = LoginStates.Ended;
             await handler.HandleConnectionFailed(new ConnectionEventArgs(Guid.NewGuid()));
+
+            _appliance.SessionNotFound = true;
+            await Assert.ThrowsAsync<HttpRequestException>(() => handler.HandleConnectionFailed(new ConnectionEventArgs(Guid.NewGuid())));
         }
     }
 }

@@ -66,6 +66,18 @@ namespace Launcher.Tests.Handlers
         }
 
         [Fact]
+        public async Task AFailedReceiveLeavesTheSessionFreeForItsEnd()
+        {
+            _failingCall = "received";
+            await _handler.OnConnectionRequest(_userSessionId);
+            await Assert.ThrowsAsync<InvalidOperationException>(() => _work.Dequeue()());
+            _failingCall = null;
+            await Task.Run(() => _handler.OnRequestEnded(_userSessionId)).WaitAsync(TimeSpan.FromSeconds(5));
+
+            Assert.Equal(new[] { "received", "ended" }, _calls);
+        }
+
+        [Fact]
         public async Task TheMonitorKeepsAThirdCallerOutWhileTheSecondHoldsIt()
         {
             var monitor = new AsyncMonitor<Guid>();

@@ -11,12 +11,13 @@ using Microsoft.Extensions.Logging.Abstractions;
 
 namespace Launcher.Tests.Support
 {
-    /// <summary>The appliance's client (an outside library) for the rule tests: records the events sent, answers with a set login state.</summary>
+    /// <summary>The appliance's client (an outside library) for the rule tests: records the events sent, answers with a set login state, or not found.</summary>
     public class RecordingUserSessionsClient : IUserSessionsClient
     {
         public List<string> Sent { get; } = new List<string>();
         public LoginStates LoginState { get; set; } = LoginStates.Connecting;
         public bool RefuseEvents { get; set; }
+        public bool SessionNotFound { get; set; }
 
         /// <summary>The launcher's connector event handler, reporting through this client.</summary>
         public ConnectorEventHandler CreateHandler()
@@ -27,7 +28,7 @@ namespace Launcher.Tests.Support
         }
 
         public Task<UserSession> GetUserSessionByIdAsync(Guid userSessionId) =>
-            Task.FromResult(new UserSession { Id = userSessionId, LoginState = LoginState });
+            Task.FromResult(SessionNotFound ? null : new UserSession { Id = userSessionId, LoginState = LoginState });
 
         public Task AddUserSessionEventAsync(Guid userSessionId, NewUserSessionEvent userSessionEvent)
         {

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading;
 
@@ -29,7 +30,15 @@ namespace Launcher.Handlers.Helpers
 
                 this._callers[value] = this._callers.GetValueOrDefault(value) + 1;
             }
-            semaphore.Wait(600000); //Wait 10 minutes.
+            if (!semaphore.Wait(600000)) //Wait 10 minutes.
+            {
+                lock (this)
+                {
+                    this._callers[value]--;
+                }
+
+                throw new TimeoutException();
+            }
         }
 
         public void Exit(T value)

@@ -58,7 +58,7 @@ namespace Launcher.Handlers.Helpers
             {               
                 var userSession = await this._userSessionsClient.GetUserSessionByIdAsync(userSessionId);
                 
-                if (this._validStatesForEvents[@event].Contains(userSession.LoginState)) //Valid state in the repository.
+                if (userSession == null || this._validStatesForEvents[@event].Contains(userSession.LoginState)) //Valid state in the repository, or none.
                 {
                     throw;
                 }
