@@ -43,7 +43,7 @@ namespace Connectors.NetScaler {
                 return false;
             }
 
-            IBrowserEmulator browserEmulator = _browserEmulatorFactory.Create(target, Credentials);
+            using IBrowserEmulator browserEmulator = _browserEmulatorFactory.Create(target, Credentials);
             if (!await PrepareBrowserEmulator(browserEmulator)) {
                 return false;
             }

@@ -150,6 +150,11 @@ namespace Connectors.NetScaler.Helpers
             return icaFile.Success ? icaFile.TextResult : null;
         }
 
+        public void Dispose()
+        {
+            _httpClient.Dispose();
+        }
+
         private TextResponse Send(HttpMethod method, Uri url, IDictionary<string, string> form = null)
         {
             var request = new HttpRequestMessage(method, url);

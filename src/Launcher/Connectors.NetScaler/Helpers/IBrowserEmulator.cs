@@ -1,8 +1,9 @@
+using System;
 using Connectors.NetScaler.Helpers.Values;
 
 namespace Connectors.NetScaler.Helpers
 {
-    public interface IBrowserEmulator
+    public interface IBrowserEmulator : IDisposable
     {
         LoginPageFields GetLoginPageFields();
 

@@ -43,8 +43,10 @@ namespace Connectors.NetScaler.Helpers.PlatformSpecific
                 return _connectorSettings.ReceiverPath;
             }
 
-            var icaClassId = Registry.ClassesRoot.OpenSubKey(".ica")?.GetValue(null).ToString();
-            var icaHandler = Registry.ClassesRoot.OpenSubKey(icaClassId + @"\shell\open\command")?.GetValue(null).ToString().Split('"')[1];
+            using var icaKey = Registry.ClassesRoot.OpenSubKey(".ica");
+            var icaClassId = icaKey?.GetValue(null).ToString();
+            using var icaOpenCommandKey = Registry.ClassesRoot.OpenSubKey(icaClassId + @"\shell\open\command");
+            var icaHandler = icaOpenCommandKey?.GetValue(null).ToString().Split('"')[1];
             
             if (icaClassId == null || icaHandler == null)
             {
