@@ -73,7 +73,11 @@ namespace Connectors.Custom
         {
             if (_process != null)
             {
-                _processHelper.KillProcess(_process.Id);
+                var process = _process;
+                _process = null;
+                _processHelper.KillProcess(process.Id);
+                // Disposed once it has exited, so that its exit is still reported.
+                _exited.Task.ContinueWith(_ => process.Dispose());
             }
 
             return Task.CompletedTask;

@@ -71,7 +71,11 @@ namespace Connectors.Horizon
         {
             if (_process != null)
             {
-                _processHelper.KillProcess(_process.Id);
+                var process = _process;
+                _process = null;
+                _processHelper.KillProcess(process.Id);
+                // Disposed once it has exited, so that its exit is still reported.
+                _exited.Task.ContinueWith(_ => process.Dispose());
             }
 
             return Task.CompletedTask;
